@@ -1,0 +1,11 @@
+using Redbus.Events;
+
+namespace GameCore.Events
+{
+    /// <summary>
+    /// Signals that bots collided with something during playback.
+    /// </summary>
+    public class BotCollisionEvent : EventBase
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Redbus.Events;
+
+namespace GameCore.Events
+{
+    /// <summary>
+    /// Signals that a bot left the allowed play area.
+    /// </summary>
+    public class BotOutOfBoundsEvent : EventBase
+    {
+    }
+}

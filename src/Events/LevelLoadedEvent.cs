@@ -1,0 +1,11 @@
+using Redbus.Events;
+
+namespace GameCore.Events
+{
+    /// <summary>
+    /// Raised after a level has finished loading.
+    /// </summary>
+    public class LevelLoadedEvent : EventBase
+    {
+    }
+}

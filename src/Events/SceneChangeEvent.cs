@@ -1,0 +1,8 @@
+using Redbus.Events;
+
+namespace GameCore.Events
+{
+    public class SceneChangeEvent : EventBase
+    {
+    }
+}

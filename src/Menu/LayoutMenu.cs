@@ -1,0 +1,23 @@
+using System.Linq;
+using GameCore.Extensions;
+using GameCore.Models;
+using TMPro;
+
+namespace GameCore.Menu
+{
+	public class LayoutMenu : GameModel
+	{
+		/// <summary>
+		/// Empty unless some active row has at least one active item.
+		/// </summary>
+		public bool IsEmpty()
+		{
+			var isEmpty = Children.Any(x => x.Active && x.Children.Any(y => y.Active));
+			return !isEmpty;
+		}
+
+		public LayoutMenu() : base()
+		{
+		}
+	}
+}
