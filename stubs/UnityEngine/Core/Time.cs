@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine's Time: advanced by EngineLoop.Step.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float deltaTime { get; private set; }
+        public static float time { get; private set; }
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float dt)
+        {
+            deltaTime = dt;
+            time += dt;
+            frameCount++;
+        }
+    }
+}
