@@ -21,7 +21,7 @@ namespace GameCore
     {
         private readonly Dictionary<Type, GameModel> registry;
 
-        public RootModel(Dictionary<Type, GameModel> registry) : base(hasView: true)
+        public RootModel(Dictionary<Type, GameModel> registry) : base(awake: true)
         {
             this.registry = registry;
         }

@@ -22,7 +22,7 @@ namespace GameCore.Extensions
       return result;
     }
     
-    public static BotDirection GetDirection(Vector2 direction)
+    public static BotDirection GetDirection(this Vector2 direction)
     {
       // A tie between |x| and |y| falls to the vertical axis, and a zero vector yields Down.
       var result = Mathf.Abs(direction.x) > Mathf.Abs(direction.y)
@@ -57,7 +57,7 @@ namespace GameCore.Extensions
       return direction;
     }
     
-    public static BotDirection GetDirection(Vector3 direction)
+    public static BotDirection GetDirection(this Vector3 direction)
     {
       return GetDirection(new Vector2(direction.x, direction.z));
     }
@@ -106,7 +106,7 @@ namespace GameCore.Extensions
       }
     }
 
-    public static BotDirection GetDirection(Quaternion rotation)
+    public static BotDirection GetDirection(this Quaternion rotation)
     {
       return GetDirection(rotation.eulerAngles.y);
     }

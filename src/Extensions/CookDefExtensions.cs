@@ -96,7 +96,7 @@ namespace GameCore.Extensions
       return Settings.Instance.Recipes.FirstOrDefault(x => x.Result == cookDef);
     }
 
-    public static bool PopulateIcon(CookDef cookDef, RawImage[] rawImages)
+    public static bool PopulateIcon(this CookDef cookDef, RawImage[] rawImages)
     {
       // Only frame images stay enabled; every other image is first hidden.
       rawImages.Each(x => x.enabled = x.name.Contains("Frame"));

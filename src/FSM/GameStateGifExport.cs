@@ -2,7 +2,6 @@ using GameCore.BigIcons;
 using GameCore.Events;
 using GameCore.Models;
 using UnityEngine;
-using static GameCore.Events.CustomExportEvent;
 
 namespace GameCore.FSM
 {

@@ -127,7 +127,7 @@ namespace GameCore.FSM
       // Boot is entered before any transitions are registered; its Enter must not raise a
       // transition event synchronously, or the lookup would fail on a missing key.
       CurrentState = boot;
-      CurrentState.Enter();
+      CurrentState.Enter(null);
 
       // boot -> landing
       Forward(landingMenu, boot);

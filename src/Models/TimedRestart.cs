@@ -92,7 +92,7 @@ namespace GameCore.Models
 
             // Any input other than the restart button cancels a pending countdown and restarts the
             // idle timer.
-            if ((rewiredInput.GetAnyButton() || Input.anyKeyDown)
+            if ((rewiredInput.GetAnyButton() || UnityEngine.Input.anyKeyDown)
                 && !rewiredInput.GetButton((int) RewiredActions.TimedRestartPressed))
             {
                 lastKeyPressed = Time.time;

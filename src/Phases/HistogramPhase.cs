@@ -9,7 +9,6 @@ using GameCore.UI;
 using GameCore.Input;
 using UnityEngine;
 using UnityEngine.UI;
-using Screen = GameCore.UI.Screen;
 
 using JoshH.UI;
 
@@ -28,7 +27,7 @@ namespace GameCore.Phases
         private GameObject exportGifButton;
         private GameObject nextLevelButton;
         
-        public HistogramPhase() : base("HistogramWindow", windowBefore: true, passWindowSettings: true)
+        public HistogramPhase() : base("HistogramWindow")
         {
             // Stays inactive until the phase starts.
             active = false;

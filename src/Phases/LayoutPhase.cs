@@ -403,7 +403,7 @@ namespace GameCore.Phases {
 					if (current > target) {
 						for (int i = current; i > target; i--) Perform(new CodeCursorMoveUndoOp(programmable, true));
 					} else if (current < target) {
-						for (int i = current; i < target; i++) Perform(new CodeCursorMoveUndoOp(programmable));
+						for (int i = current; i < target; i++) Perform(new CodeCursorMoveUndoOp(programmable, false));
 					}
 				} else {
 					EndEditingCode(programmable.CookObject);
@@ -469,7 +469,7 @@ namespace GameCore.Phases {
 				}
 			}
 
-			if (CompileFlags.UNITY_EDITOR && Input.GetKeyDown(KeyCode.F7)) Transition("gifCustomExport");
+			if (CompileFlags.UNITY_EDITOR && UnityEngine.Input.GetKeyDown(KeyCode.F7)) Transition("gifCustomExport");
 		}
 
 		private void ProcessInputWhenMenuNotVisible() {
@@ -547,7 +547,7 @@ namespace GameCore.Phases {
 		}
 
 		private void CodeCursorRight() {
-			Perform(new CodeCursorMoveUndoOp(programmable));
+			Perform(new CodeCursorMoveUndoOp(programmable, false));
 		}
 
 		private void MouseInputWhenCoding(bool leftClick) {
@@ -691,7 +691,7 @@ namespace GameCore.Phases {
 
 		private void RemoveNextInstruction(CookEntity cookEntity) {
 			if (cookEntity.CommandCount > Blackboard.BBCmdIndexInt)
-				Perform(AddOrRemoveCodeUndoOp.RemoveOp(programmable));
+				Perform(AddOrRemoveCodeUndoOp.RemoveOp(programmable, false));
 		}
 
 		private void RemovePreviousInstruction(CookEntity cookEntity) {

@@ -38,7 +38,7 @@ namespace GameCore.Phases
       MessageDescription = View.transform.Find("MessageDescription", true).GetComponent<TextMeshProUGUI>();
       descriptionLayout = MessageDescription.GetComponent<LayoutElement>();
       MessageInstructions = View.transform.Find("LevelMessageInstructions", true).gameObject;
-      okButton = MessageInstructions.GetComponentInChildren<Button>().gameObject;
+      okButton = MessageInstructions.GetComponentInChildren<Button>(true).gameObject;
 
       // Keeps the prompt in step when the player switches between controller and keyboard while
       // the window is open.

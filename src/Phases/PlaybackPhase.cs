@@ -14,14 +14,6 @@ using GameCore.Models.Audio;
 
 namespace GameCore.Phases
 {
-  enum PlaybackState
-  {
-    Paused,
-    PlayingForward,
-    PlayingBackward,
-    Finished,
-  }
-
   /// <summary>
   /// Plays the recorded program over time. totalCycleValue is a fractional cycle position and
   /// cmdIndex is the command currently running. Playback pauses when it reaches cycleMax,
@@ -123,7 +115,7 @@ namespace GameCore.Phases
         // command, and the player can still step back.
         hardCycleMax = cmdIndex + 1;
         cycleMax = hardCycleMax;
-        Sounds.Play(CynerioSfx.ProgramFail);
+        Sounds.Play(CynerioSfx.ProgramFail, null);
       }
     }
 

@@ -7,6 +7,7 @@ using UnityEngine;
 
 namespace GameCore.UI
 {
+    using Input = UnityEngine.Input;
     public class MouseCursor : GameModel
     {        
         private bool previouslyOpen = true;

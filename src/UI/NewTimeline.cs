@@ -81,7 +81,7 @@ namespace GameCore.UI
 
         private void UpdateTimeline()
         {
-            var allBots = CookObjects.OrderedProgrammables().ToList();
+            var allBots = Core.CookObjects.OrderedProgrammables().ToList();
             if (allBots.Empty()) return;
             int numberOfRows = allBots.Count();
             EnsureCapacity(numberOfRows);
@@ -121,7 +121,7 @@ namespace GameCore.UI
         private bool IsHovering()
         {
             var pointerEventData = new PointerEventData(eventSystem);
-            pointerEventData.position = Input.mousePosition;
+            pointerEventData.position = UnityEngine.Input.mousePosition;
 
             var raycastResults = new List<RaycastResult>();
             EventSystem.current.RaycastAll(pointerEventData, raycastResults);

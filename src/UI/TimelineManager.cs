@@ -14,6 +14,7 @@ using UnityEngine.UI;
 #pragma warning disable 618
 namespace GameCore.UI
 {
+	using Input = UnityEngine.Input;
 	/// <summary>
 	/// Hosts one TimelineRow per programmable, in OrderedProgrammables order, inside a scroll rect.
 	/// Rows are created on demand but never removed; surplus rows are only deactivated.

@@ -15,6 +15,7 @@ using UnityEngine.UI;
 
 namespace GameCore.UI
 {
+	using Input = UnityEngine.Input;
 	/// <summary>
 	/// One bot's program row: command items, the playback caret, a ghost insertion caret under the
 	/// mouse, a loop start marker and a label with link and rotation icons.

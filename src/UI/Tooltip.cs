@@ -10,6 +10,7 @@ using GameCore.Extensions;
 using static CookGame.Scripts.Misc.IEnumerableExtensions;
 
 namespace GameCore.UI {
+    using Input = UnityEngine.Input;
     /// <summary>
     /// Hover tooltip manager: registered objects show the default tooltip after a hover delay, and
     /// named tooltips are clones of the same view pinned in place.

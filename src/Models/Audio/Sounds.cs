@@ -213,7 +213,7 @@ namespace GameCore.Models.Audio
             musicAudioSource = GameObject.Find("SimpleAudioPlayer").GetComponent<AudioSource>();
             foreach (Transform child in View.transform)
             {
-                Destroy(child.gameObject);
+                UnityEngine.Object.Destroy(child.gameObject);
             }
 
             View.transform.DetachChildren();

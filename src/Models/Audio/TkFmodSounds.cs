@@ -5,7 +5,6 @@ using FMODUnity;
 using GameCore.Core;
 using GameCore.Models;
 using UnityEngine;
-using GameEvent = GameCore.Events.GameEvent;
 
 namespace GameCore.Models.Audio
 {

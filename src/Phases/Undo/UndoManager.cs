@@ -29,7 +29,7 @@ namespace GameCore.Phases.Undo
         }
 
         public UndoManager()
-            : base(movable: true, resizeable: false)
+            : base()
         {
             Instance = this;
             dirty = true;

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace GameCore.Core
+{
+    /// <summary>
+    /// Marks the colliders around the grid; a bot touching one is out of bounds.
+    /// </summary>
+    public class PlayAreaBounds : MonoBehaviour
+    {
+    }
+}
