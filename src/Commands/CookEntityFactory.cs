@@ -7,10 +7,12 @@ using UnityEngine;
 
 namespace GameCore.Commands {
   public class CookEntityFactory {
-    public CookEntity Build(CookEntityType cookEntityType, GameObject gameObject) {
+    public CookEntity Build(CookEntityType cookEntityType, GameObject gameObject = null) {
       switch (cookEntityType) {
         case CookEntityType.Program:
         case CookEntityType.Enemy:
+        case CookEntityType.Bot:
+        case CookEntityType.Rail:
           return new CookEntity();
 
         case CookEntityType.Drone:
@@ -23,6 +25,7 @@ namespace GameCore.Commands {
           return ConveyorBelt.Build(cookEntityType, gameObject);
 
         case CookEntityType.RecipeAutoMake:
+        case CookEntityType.RecipeMaker:
           return new RecipeAutoMake();
 
         case CookEntityType.None:
@@ -91,7 +94,7 @@ namespace GameCore.Commands {
         case '7':
           return new DroneMoveCommand(BotDirection.Left);
         case 'D':
-          return new DroneGenericCommand();
+          return new DroneGenericCommand(null);
         case 'F':
           return new DroneLiftCommand();
         case 'M':
@@ -105,7 +108,7 @@ namespace GameCore.Commands {
         case 'r':
           return isRail ? (CookCommand) new CookWaitCommand() : new CookRotateCommand(false, false);
         case 'G':
-          return new RegularBotGenericCommand();
+          return new RegularBotGenericCommand(null);
         case 'W':
           return new CookWaitCommand();
       }

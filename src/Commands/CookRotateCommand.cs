@@ -83,7 +83,7 @@ namespace GameCore.Commands
 			{
 				start = cookObject.rotation;
 				end = start * (Left ? RotateLeft : RotateRight);
-				Sounds.Play(Left ? CynerioSfx.RobotRotateLeft : CynerioSfx.RobotRotateRight, cookObject);
+				Sounds.Play(Left ? CynerioSfx.TurnLeft : CynerioSfx.TurnRight, cookObject);
 			}
 			else
 			{

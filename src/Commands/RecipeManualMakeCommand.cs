@@ -26,7 +26,7 @@ namespace GameCore.Commands
                 if (toAdvance == null)
                     toAdvance = ApplicableCookObjects(cookObject).FirstOrDefault(x => x.ReadyForRecipeAdvance() && x.CyclesFromManual);
                 // Enter can only run after IsValidNow has passed, or toAdvance may be null here.
-                toAdvance.IncrementCyclesDoneThisTurn();
+                toAdvance.IncrementCyclesDoneThisTurn(forward);
             }
             else
             {

@@ -300,9 +300,9 @@ namespace GameCore.Input
                 Func(() => isLevelMessage),
         
                 Func(() => isLayoutFree).After(ShowAllUI, HideUI<UndoManager>, HideUI<DisplayStats>, HideUI<DisplayRecipes>, HideUI<DisplayControls>, TimelineClickingForbidden, NormalPlaybackSpeed, AllowLayoutMenuOnBots, OnlyAllowCommands(" M G R R M M M G R R M M")),
-                new FunctionStep(CursorOnTopOfBot, 11, forward: true).FloorIndicatorAt(-1, -2),
-                new FunctionStep(LayoutMenuVisible, $"{GameModel.LocTut(12)} <sprite=13 tint>", $"{GameModel.LocTut(12)} <sprite=10 tint>", forward: true),
-                new FunctionStep(() => isCoding, 13, forward: true),
+                new FunctionStep(CursorOnTopOfBot, 11, reversible: true).FloorIndicatorAt(-1, -2),
+                new FunctionStep(LayoutMenuVisible, $"{GameModel.LocTut(12)} <sprite=13 tint>", $"{GameModel.LocTut(12)} <sprite=10 tint>", reversible: true),
+                new FunctionStep(() => isCoding, 13, reversible: true),
                 new FunctionStep(BotAt(-2, -2), 14, 15).WithAllowedInputs(27, 28, 30, 29, 40).FloorIndicatorAt(-2, -2),
                 new FunctionStep(LastInstructionWasGeneric(), 16, 17).WithAllowedInputs(40, 27).FloorIndicatorAt(-3, -2),
                 new FunctionStep(BotAt(1, -2), 14, 18).WithAllowedInputs(40, 28).FloorIndicatorAt(1, -2),
@@ -330,7 +330,7 @@ namespace GameCore.Input
                 Func(Bot2At(3, -3), 31).WithAllowedInputs(40, 28).FloorIndicatorAt(3, -3),
                 Func(LastInstructionWasGeneric(), 32).WithAllowedInputs(40, 28).FloorIndicatorAt(4, -3),
                 Func(LastInstructionWasGenerated(2), 33).WithAllowedInputs(20).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_MoveButtons), ShowTooltip<DisplayControls>(266, -121, 34)),
-                new FunctionStep(() => isPlayback || isPlaybackPaused, 35, forward: true).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9),
+                new FunctionStep(() => isPlayback || isPlaybackPaused, 35, reversible: true).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9),
                 AtLevel(3, 36).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9)
 
             ).OnSectionFinish(HideAllUI));

@@ -150,7 +150,7 @@ namespace GameCore.Models.Audio
             }
             else
             {
-                if (cynerioSfx == CynerioSfx.Turn || cynerioSfx == CynerioSfx.TurnRight)
+                if (cynerioSfx == CynerioSfx.TurnLeft || cynerioSfx == CynerioSfx.TurnRight)
                     ProcessTurn();
                 if (cynerioSfx == CynerioSfx.Move || cynerioSfx == CynerioSfx.DroneMove)
                     ProcessMove();   
