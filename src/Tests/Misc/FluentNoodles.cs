@@ -287,15 +287,15 @@ namespace GameCore.Tests.Misc {
       return this;
     }
 
-    public FluentNoodles StartProgramBot(int botIndex = 0) {
-      var pos = NNAssert.FromMainThread(() => NNAssert.CookObjectTilePositionCurrent(botIndex));
+    public FluentNoodles StartProgramBot(int botIdx = 0) {
+      var pos = NNAssert.FromMainThread(() => NNAssert.CookObjectTilePositionCurrent(botIdx));
       CursorAt(pos.x, pos.y);
       SelectMenuItem(0, 0);
       return this;
     }
     
-    public FluentNoodles ProgramBot(string commands, int botIndex = 0) {
-      StartProgramBot(botIndex);
+    public FluentNoodles ProgramBot(string commands, int botIdx = 0) {
+      StartProgramBot(botIdx);
       ExecuteCommands(commands);
       // A final Select confirms the program being entered.
       Select(); // Validate

@@ -95,16 +95,17 @@ namespace GameCore.Tests.Misc {
     /// A null save falls back to the stored save for that level; an empty string is passed on as
     /// given.
     /// </summary>
-    protected void LoadFor(int levelIndex, bool demo, string saveText = null) {
+    protected void LoadFor(int levelIndex, bool usePreview, string saveText = null) {
       if (saveText == null) {
         saveText = TestsSaves.SAVES_BY_INDEX[levelIndex];
       }
       
-      DemoOrFullLevel(levelIndex, demo, saveText);
+      DemoOrFullLevel(levelIndex, usePreview, saveText);
     }
+    protected void LoadFor(int levelIndex) => LoadFor(levelIndex, false, "");
     
-    protected void DemoOrFullLevel(int levelIndex, bool demo, string saveText = null, bool skipMessage = true) {
-      Level(levelIndex, demo ? "ProgressionDemo" : "ProgressionFull", saveText, skipMessage);
+    protected void DemoOrFullLevel(int levelIndex, bool demo, string saveText = null, bool demoTips = true) {
+      Level(levelIndex, demo ? "ProgressionDemo" : "ProgressionFull", saveText, demoTips);
     }
 
     protected void TestLevel(int levelIndex) {
