@@ -226,7 +226,7 @@ namespace GameCore.Commands
                     }
 
                     nodes.Add(new PathNode(nextPos.x, nextPos.y, currentNode.direction, currentNode,
-                        new CookMoveOnRailCommand(direction)));
+                        new CookMoveOnRailCommand(direction) {Generated = true}));
                 }
 
                 return nodes;

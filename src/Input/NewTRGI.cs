@@ -37,12 +37,12 @@ namespace GameCore.Input
 
         private bool GetButtonDownWithOverride(int actionId)
         {
-            return overrideInput != null ? overrideInput.GetButtonDown(actionId) : base.GetButtonDown(actionId);
+            return overrideInput?.GetButtonDown(actionId) ?? base.GetButtonDown(actionId);
         }
 
         private bool GetButtonRepeatingWithOverride(int actionId)
         {
-            return overrideInput != null ? overrideInput.GetButtonRepeating(actionId) : base.GetButtonRepeating(actionId);
+            return overrideInput?.GetButtonRepeating(actionId) ?? base.GetButtonRepeating(actionId);
         }
 
         private bool BotAtPosition(int botX, int botY, int botIndex = 0)
@@ -601,19 +601,19 @@ namespace GameCore.Input
             // When an override input is set it answers directly and the tutorial filter is
             // skipped. Without one, InputValid runs only after the base check returns true, so an
             // idle action never triggers the red shake.
-            return overrideInput != null ? overrideInput.GetButtonRepeating(actionId) : base.GetButtonRepeating(actionId) && InputValid(actionId);
+            return overrideInput?.GetButtonRepeating(actionId) ?? base.GetButtonRepeating(actionId) && InputValid(actionId);
         }
 
         public override bool GetButton(int actionId)
         {
             EnsureChecks();
-            return overrideInput != null ? overrideInput.GetButton(actionId) : base.GetButton(actionId) && InputValid(actionId);
+            return overrideInput?.GetButton(actionId) ?? base.GetButton(actionId) && InputValid(actionId);
         }
 
         public override bool GetButtonDown(int actionId)
         {
             EnsureChecks();
-            return overrideInput != null ? overrideInput.GetButtonDown(actionId) : base.GetButtonDown(actionId) && InputValid(actionId);
+            return overrideInput?.GetButtonDown(actionId) ?? base.GetButtonDown(actionId) && InputValid(actionId);
         }
 
         #endregion
