@@ -1533,7 +1533,7 @@ namespace GameCore.Phases {
 		}
 
 		private void ReadItem(string line) {
-			if (line.IsNullOrEmpty()) return;
+			if (line.Trim().IsNullOrEmpty()) return;
 
 			// Trim strips the trailing carriage return left when a file with CRLF endings is split
 			// on '\n'.
