@@ -156,7 +156,7 @@ namespace GameCore.Phases.Undo
                 // the active colour.
                 for (int i = maxIndex - 1; i >= minIndex; --i)
                 {
-                    var txt = View.transform.GetChild(i + windowDecorationsCount - minIndex).GetComponentInChildren<TextMeshProUGUI>();
+                    var txt = View.transform.GetChild(i + windowDecorationsCount - minIndex).GetComponentInChildren<TextMeshProUGUI>(true);
                     txt.text = $"{i + 1:00}: {operations[i]}";
                     txt.color = i < index ? GameModel.Settings.UndoActiveColor : GameModel.Settings.UndoInactiveColor;
                 }
