@@ -128,6 +128,9 @@ namespace GameCore.Tests
             FinishLevel();
             Press(RewiredAction.Select);
             keys.WaitForLevelSelection();
+            // The level's side windows are hidden with the screen sides.
+            foreach (var window in new[] { "DisplayRecipes", "DisplayGoals", "DisplayControls", "DisplayStats", "UndoManager" })
+                Assert.IsFalse(Read(() => GameMain.Instance.ViewMarkerFor(window).activeInHierarchy), window);
         }
     }
 }
