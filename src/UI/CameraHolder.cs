@@ -9,9 +9,9 @@ namespace GameCore.UI
     {
         static Camera camera;
         /// <summary>
-        /// Searches again only while the cached field is null.
+        /// Searches again only while the cached field is null or its camera destroyed.
         /// </summary>
-        public static Camera Camera => camera ?? RefreshCamera();
+        public static Camera Camera => camera == null ? RefreshCamera() : camera;
 
         public static Camera RefreshCamera()
         {
