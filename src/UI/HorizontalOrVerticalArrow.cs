@@ -14,6 +14,7 @@ namespace GameCore.UI
         private RectTransform rectTransform;
         private Image image;
         private Tweener tween;
+        private bool hiding;
 
         public HorizontalOrVerticalArrow(bool horizontal, bool line = false, string viewMarkerSuffix = "") : base(true)
         {
@@ -68,7 +69,7 @@ namespace GameCore.UI
             ShowImage();
         }
 
-        public void ShowVertical(PosDef pos = null)
+        public void ShowVertical(PosDef pos)
         {
             // The arrow runs vertically from y = 0 to the resolved position.
             ShowVertical(pos.Resolve(rectTransform.parent.GetComponent<RectTransform>()).x, 0, pos.Resolve(rectTransform.parent.GetComponent<RectTransform>()).y);
@@ -87,9 +88,11 @@ namespace GameCore.UI
 
         private void ShowImage()
         {
-            // An arrow that is already visible is only moved, so its fade-in does not restart.
-            if (View.gameObject.activeSelf) return;
+            // An arrow that is already visible is only moved, so its fade-in does not restart; one
+            // that is fading out fades back in.
+            if (View.gameObject.activeSelf && !hiding) return;
 
+            hiding = false;
             View.gameObject.SetActive(true);
 
             tween?.Kill();
@@ -99,8 +102,9 @@ namespace GameCore.UI
         public void Hide()
         {
             tween?.Kill();
-            // The view is deactivated only after the fade ends, so ShowImage during a fade-out
-            // still sees it active and skips the fade-in.
+            // The view is deactivated only after the fade ends; ShowImage during the fade-out
+            // kills it and fades back in.
+            hiding = true;
             tween = image.DOFade(0, Settings.OverheadUiFadeOutDuration).OnComplete(() => View.gameObject.SetActive(false));
         }
     }
