@@ -155,7 +155,7 @@ namespace GameCore.UI
 		/// </summary>
 		Vector2 DeltaForAnchor(UIType? anchor)
 		{
-			var anchorRectTransform = rectTransform.GetComponentsInChildren<RectTransform>()
+			var anchorRectTransform = rectTransform.GetComponentsInChildren<RectTransform>(true)
 				.FirstOrDefault(x => x.name == anchor?.ToString());
 			if (anchorRectTransform == null)
 				return Vector2.zero;
@@ -179,7 +179,8 @@ namespace GameCore.UI
 			if (uiNames == null)
 				return;
 
-			// A running fade would otherwise finish later and undo the new visibility.
+			// A running fade is completed now; it would otherwise finish later and undo the new
+			// visibility.
 			ResetFadeTween();
 			DisableAllChildren();
 			text.text = message;
@@ -257,7 +258,7 @@ namespace GameCore.UI
 
 		private void ResetFadeTween()
 		{
-			fadeTween?.Kill(false);
+			fadeTween?.Kill(true);
 			fadeTween = null;
 		}
 
