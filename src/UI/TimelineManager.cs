@@ -157,14 +157,16 @@ namespace GameCore.UI
 
 				var yDelta = yAcc - dragYStart;
 				// The pixel delta is turned into a normalized delta over the scrollable overflow.
-				// With a holder of 450 and a content of 250, 100 px moves 0.5. When the holder is
-				// no taller than the content, this divides by zero or a negative.
+				// With a holder of 450 and a content of 250, 100 px moves 0.5. A holder no taller
+				// than the content has no overflow, so nothing scrolls.
 				var vScale = yDelta / (holderHeight - contentHeight);
-				scrollRect.verticalNormalizedPosition = Mathf.Clamp(scrollYStart - vScale, 0, 1);
+				if (holderHeight > contentHeight)
+					scrollRect.verticalNormalizedPosition = Mathf.Clamp(scrollYStart - vScale, 0, 1);
 
 				var xDelta = xAcc - dragXStart;
 				var hScale = xDelta / (holderWidth - viewPortWidth);
-				scrollRect.horizontalNormalizedPosition = Mathf.Clamp(scrollXStart - hScale, 0, 1);
+				if (holderWidth > viewPortWidth)
+					scrollRect.horizontalNormalizedPosition = Mathf.Clamp(scrollXStart - hScale, 0, 1);
 			}
 
 			// A click outside the timeline may have changed the selection, so its row is snapped
