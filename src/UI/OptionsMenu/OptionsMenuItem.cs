@@ -34,8 +34,9 @@ namespace GameCore.UI.OptionsMenu {
         }
 
         /// <summary>
-        /// Mouse movement over an item selects it for highlighting, and a click or select over it
-        /// activates it; non-interactable items ignore both.
+        /// Mouse movement over an item selects it for highlighting, and a click over it activates
+        /// it; non-interactable items ignore both. The select keys go through the screen's
+        /// MenuSelect, which activates the highlighted item.
         /// </summary>
         protected override void Update() {
             base.Update();
@@ -43,7 +44,7 @@ namespace GameCore.UI.OptionsMenu {
             // Parent must be a MainMenuScreen; the cast throws otherwise.
             if (input.GetAxis2D(RewiredAction.MoveHorizontal, RewiredAction.MoveVertical).magnitude > 0 && IsMouseOverMe() && Interactable)
                 parent.Select(this);
-            if ((input.GetButtonDown(RewiredAction.Select) || input.GetButtonDown(RewiredAction.MenuSelect2) || input.GetButtonDown(RewiredAction.LeftMouseButton)) && IsMouseOverMe() && Interactable)
+            if (input.GetButtonDown(RewiredAction.LeftMouseButton) && IsMouseOverMe() && Interactable)
                 ProcessSelect();
         }
 
