@@ -49,13 +49,13 @@ namespace GameCore.UI
         {
             base.Init();
             // The custom cursor is set after a one-second delay, not straight away.
-            InvokeLater.Invoke(() => SetCursor(false), 1);
+            InvokeLater.Invoke(() => SetCursor(true), 1);
         }
 
         private static void SetCursor(bool open = false)
         {
-            // The texture name is inverted: the closed image is loaded when open is true.
-            Texture2D tex = Resources.Load<Texture2D>(!open ? "mouse/mouse_cursor_old" : "mouse/mouse_cursor_old_closed");
+            // The closed image is loaded while the left button is held.
+            Texture2D tex = Resources.Load<Texture2D>(open ? "mouse/mouse_cursor_old" : "mouse/mouse_cursor_old_closed");
             Cursor.SetCursor(tex, new Vector2(3, 5), CursorMode.Auto);
         }
 

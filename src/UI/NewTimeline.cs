@@ -115,7 +115,9 @@ namespace GameCore.UI
                         c.MainImage.texture = cmd.GetTimelineIcon(Settings.Instance);
                 }
             }
-
+            // Cells past this range, left by more bots or a wider canvas before, show nothing.
+            for (int i = horizontalCapacity * numberOfRows; i < timelineCells.Count; i++)
+                timelineCells[i].MainImage.enabled = false;
         }
 
         private bool IsHovering()

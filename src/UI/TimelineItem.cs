@@ -50,6 +50,7 @@ namespace GameCore.UI
 			{
 				previousCommand = Command;
 				DestroyChildIfExisting();
+				rawImages = null;
 				if (Command != null)
 					BuildItem();
 			}

@@ -236,10 +236,9 @@ namespace GameCore.UI
 			{
 				lastLabelNumber = labelNumber;
 				labelText.text = labelNumber.ToString();
-				// The count is refreshed only when the label number changes, not when the command
-				// count does.
-				instructionCountText.text = $"[{Bot.CommandCount}]";
 			}
+			// The count follows the bot's commands, which change while the label number stays.
+			instructionCountText.text = $"[{Bot.CommandCount}]";
 
 			labelFlipUpDown.SetActive(Bot.LinkedTo != null && Bot.LinkInfo.FlipUpDown);
 			labelFlipLeftRight.SetActive(Bot.LinkedTo != null && Bot.LinkInfo.FlipLeftRight);
@@ -298,13 +297,13 @@ namespace GameCore.UI
 
 		private void RefreshBotCommands()
 		{
-			// Version gating: items are rebuilt only after this bot's program changes. A longer
-			// program in another bot does not add columns here until this bot's version changes.
-			if (lastBotVersion == Bot.Version) return;
-
+			// Version gating: items are rebuilt only after this bot's program or the longest
+			// program's length changes.
 			var maxBotLength = Core.CookObjects.Programmables().Max(x => x.CommandCount);
+			if (lastBotVersion == Bot.Version && lastMaxBotLength == maxBotLength) return;
 
 			lastBotVersion = Bot.Version;
+			lastMaxBotLength = maxBotLength;
 
 			for (int index = Children.Count; index < maxBotLength; index++)
 			{
@@ -322,6 +321,7 @@ namespace GameCore.UI
 		}
 
 		private int lastBotVersion = -1;
+		private int lastMaxBotLength = -1;
 
 		private void AddChildTimelineItem()
 		{
