@@ -63,12 +63,12 @@ namespace GameCore.Models
             }
             else if (input.GetButtonDown(RewiredAction.Down) || input.GetButtonDown(RewiredAction.S))
             {
-                // Down uses a row delta of -1 and Up uses +1 here.
-                ComputeHoverIndex(0, -1);
+                // The grid fills rows from the top, so Down is a row delta of +1 and Up of -1.
+                ComputeHoverIndex(0, 1);
             }
             else if (input.GetButtonDown(RewiredAction.Up) || input.GetButtonDown(RewiredAction.W))
             {
-                ComputeHoverIndex(0, 1);
+                ComputeHoverIndex(0, -1);
             }
 
             for (var i = 0; i < borders.Count; i++)

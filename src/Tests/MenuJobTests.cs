@@ -218,6 +218,20 @@ namespace GameCore.Tests
         }
 
         [Test]
+        public void LevelSelectionDownAndUpMoveByRows()
+        {
+            // Levels 1 to 21 fill the top three rows of seven; Down goes to the level below,
+            // wrapping from the bottom open row to the top one, and Up comes back.
+            ToLevelSelection(20);
+            Press(RewiredAction.Right);
+            var start = Hovered<LevelSelection>(LevelHover);
+            Press(RewiredAction.Down);
+            Assert.AreEqual((start + 7) % 21, Hovered<LevelSelection>(LevelHover));
+            Press(RewiredAction.Up);
+            Assert.AreEqual(start, Hovered<LevelSelection>(LevelHover));
+        }
+
+        [Test]
         public void SaveSlotKeepsItsLayout()
         {
             ToLevelSelection(5);
