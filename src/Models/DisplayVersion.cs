@@ -28,7 +28,7 @@ namespace GameCore.Models
             // stops before any text is set.
             var versionDateTimeParsed =
                 DateTime.ParseExact(versionDateTime, "yyyy-MM-dd", CultureInfo.InvariantCulture);
-            var versionDate      = versionDateTimeParsed.ToString("dd-MMM-yyyy");
+            var versionDate      = versionDateTimeParsed.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture);
 
             // For example "1.2" and ".3" with 2021-03-05 give "v1.2.3  05-Mar-2021", with two
             // spaces.
