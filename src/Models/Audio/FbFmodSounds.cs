@@ -120,6 +120,7 @@ namespace GameCore.Models.Audio
                 return;
             // At 100 the riser fades out, and it can start again on a later sell.
             dishSellRiserEvent.Value.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+            dishSellRiserEvent.Value.release();
             dishSellRiserEvent = null;
         }
 
@@ -184,12 +185,13 @@ namespace GameCore.Models.Audio
 
         private void PlayOneShotWithLocalParameters(string fmodEvent, string param1, float val1, string param2, float val2)
         {
-            // This instance is never released.
+            // Release right after start lets FMOD free the instance once it finishes playing.
             var instance = RuntimeManager.CreateInstance(fmodEvent);
             instance.set3DAttributes(RuntimeUtils.To3DAttributes(Vector3.zero));
             instance.setParameterByName(param1, val1);
             instance.setParameterByName(param2, val2);
             instance.start();
+            instance.release();
         }
         
         private static void PlayOneShot(string fmodEvent)

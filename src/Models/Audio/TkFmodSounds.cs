@@ -64,6 +64,7 @@ namespace GameCore.Models.Audio
             instance.set3DAttributes(RuntimeUtils.To3DAttributes(Vector3.zero));
             instance.setParameterByName(param1, val1, false);
             instance.start();
+            instance.release();
         }
         
         private static void PlayOneShot(string fmodEvent)
