@@ -216,6 +216,10 @@ namespace GameCore.Models.Audio
         private void StopAllPlayerEvents()
         {
             FMODUnity.RuntimeManager.GetBus("bus:/").stopAllEvents(FMOD.Studio.STOP_MODE.IMMEDIATE);
+            // The riser stopped with the rest, so its handle is let go and a later playback starts
+            // a new one.
+            dishSellRiserEvent?.release();
+            dishSellRiserEvent = null;
         }
 
         protected override void Update()
