@@ -237,7 +237,7 @@ namespace GameCore.Models.ControlsUI
             previousOver = over;
             previousClick = click;
             previousIgnoreClickable = ignoreClickable;
-            frameUI.color = Color.Lerp(accentColor, Color.white, 0.25f);
+            frameUI.color = Color.Lerp(accentColor, Color.black, 0.25f);
             backgroundFrameUI.color = Color.Lerp(accentColor, Color.black, 0.5f);
             if (!ignoreClickable && !clickable)
                 return;
