@@ -369,7 +369,7 @@ namespace GameCore.Models
             }
             SaveRenderTextures(prefix + "_2palettized_", renderTextures);
 
-            DiffBlit(sw, renderTextures, prefix);
+            DiffBlit(sw, renderTextures, prefix, tempTex);
             // The first queued frame is dropped before saving.
             ProGifManager.Instance.m_GifRecorder.recorderCom.Frames.Dequeue();
 
@@ -448,7 +448,7 @@ namespace GameCore.Models
             UnityEngine.Object.Destroy(gifCamera.gameObject);
         }
 
-        private void DiffBlit(Stopwatch sw, RenderTexture[] renderTextures, string prefix)
+        private void DiffBlit(Stopwatch sw, RenderTexture[] renderTextures, string prefix, RenderTexture tempTex)
         {
             sw.Restart();
             if(gifDiffMaterial == null)
@@ -456,12 +456,14 @@ namespace GameCore.Models
                 gifDiffMaterial = Resources.Load<Material>("GifMaterials/GifDiffMaterial");
                 gifDiffMaterial.SetColor("_ReplaceColor", transparentColor);
             }
-            // This goes backwards so that frame i is compared with frames i-1 and i-2 before
-            // either of them is overwritten. Frames 0 and 1 stay whole.
+            // This goes backwards so that frame i is compared with frame i-1 before that is
+            // overwritten; frame i is copied out first, as a blit cannot read and write the same
+            // render texture. Frames 0 and 1 stay whole.
             for (var i = renderTextures.Length - 1; i >= 2; i--)
             {
                 gifDiffMaterial.SetTexture("_MainTex2", renderTextures[i - 1]);
-                Graphics.Blit(renderTextures[i - 2], renderTextures[i], gifDiffMaterial);
+                Graphics.Blit(renderTextures[i], tempTex);
+                Graphics.Blit(tempTex, renderTextures[i], gifDiffMaterial);
             }
             SaveRenderTextures(prefix + "_3diffed_", renderTextures);
         }
