@@ -259,7 +259,7 @@ namespace GameCore.Models
 
             var rt = new RenderTexture(ProGifManager.Instance.m_Width, ProGifManager.Instance.m_Height, 24);
             // A cloned camera renders into its own texture, so the on-screen camera is left
-            // unchanged; FinalizeWithText destroys the clone.
+            // unchanged; FinalizeWithText destroys the clone and its texture.
             gifCamera = UnityEngine.Object.Instantiate(CameraHolder.Camera.gameObject).GetComponent<Camera>();
             var postProcessLayer = gifCamera.GetComponent<UnityEngine.Rendering.PostProcessing.PostProcessLayer>();
             if (postProcessLayer != null)
@@ -370,6 +370,7 @@ namespace GameCore.Models
             SaveRenderTextures(prefix + "_2palettized_", renderTextures);
 
             DiffBlit(sw, renderTextures, prefix, tempTex);
+            UnityEngine.Object.Destroy(tempTex);
             // The first queued frame is dropped before saving.
             ProGifManager.Instance.m_GifRecorder.recorderCom.Frames.Dequeue();
 
@@ -445,6 +446,7 @@ namespace GameCore.Models
         {
             messageDescription.text = text;
             okButtonParent.SetActive(true);
+            UnityEngine.Object.Destroy(gifCamera.targetTexture);
             UnityEngine.Object.Destroy(gifCamera.gameObject);
         }
 
