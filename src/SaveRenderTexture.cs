@@ -58,6 +58,7 @@ namespace GameCore
             tex.Apply();
 
             Save(tex, fileName);
+            UnityEngine.Object.Destroy(tex);
             RenderTexture.active = curRT;
         }
 
