@@ -181,7 +181,7 @@ namespace GameCore.Models.Audio
         public void SetMusicVolume(float volume)
         {
             maxMusicVolume = volume;
-            FadeMusic(volume);
+            FadeMusic(playPentatonic ? volume * Settings.SoundSettings.MusicFadeFactor : volume);
         }
 
         // Set for temporarily disabling pentatonic SFX
