@@ -46,8 +46,6 @@ namespace GameCore.FSM
             base.Enter(transition);
 
             GameMain.Instance.ViewMarkerFor("BootCamera").SetActive(true);
-            // Moves on a frame later without waiting for input.
-            TransitionNextFrame();
         }
     }
 }

@@ -124,6 +124,13 @@ namespace GameCore.Tests
         }
 
         [Test]
+        public void BootScreenWaitsForAKey()
+        {
+            // GameLoopSetUp starts the game as the host does and presses a key half a second in.
+            Assert.IsTrue(GameLoopSetUp.BootWaitedForKey);
+        }
+
+        [Test]
         public void OptionsChangeAndKeepEachSetting()
         {
             MenuTo<LandingMenu>("OPTIONS");

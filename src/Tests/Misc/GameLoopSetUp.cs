@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using GameCore.FSM;
 using GameCore.Tests.Misc;
 using GameCore.UI.OptionsMenu;
 using NUnit.Framework;
@@ -12,7 +13,7 @@ namespace GameCore.Tests
 {
     /// <summary>
     /// Runs the game's frame loop on its own thread at 60 frames a second, as the host does, in a
-    /// fresh working folder, for every fixture.
+    /// fresh working folder, for every fixture, and presses a key to leave the boot screen.
     /// </summary>
     [SetUpFixture]
     public class GameLoopSetUp
@@ -22,6 +23,11 @@ namespace GameCore.Tests
         private volatile bool stop;
         private string folder;
         private string previousFolder;
+
+        /// <summary>
+        /// Whether the boot screen was still up half a second after it showed, before any key.
+        /// </summary>
+        public static bool BootWaitedForKey { get; private set; }
 
         [OneTimeSetUp]
         public void StartGame()
@@ -35,9 +41,18 @@ namespace GameCore.Tests
             loop.Start();
 
             var clock = Stopwatch.StartNew();
-            while (NNTestRunner.Instance == null || !NNTestRunner.Instance.FromMainThread(() => GameMain.Find<LandingMenu>()?.Active == true))
+            WaitFor(clock, "the boot screen", () => GameMain.Find<GameBoot>()?.Active == true || GameMain.Find<LandingMenu>()?.Active == true);
+            Thread.Sleep(500);
+            BootWaitedForKey = NNTestRunner.Instance.FromMainThread(() => GameMain.Find<GameBoot>().Active);
+            NNTestRunner.Instance.OnMainThread(() => EngineLoop.PressKey(KeyCode.Space));
+            WaitFor(clock, "the landing menu", () => GameMain.Find<LandingMenu>()?.Active == true);
+        }
+
+        private void WaitFor(Stopwatch clock, string what, Func<bool> condition)
+        {
+            while (NNTestRunner.Instance == null || !NNTestRunner.Instance.FromMainThread(condition))
             {
-                if (clock.Elapsed.TotalSeconds > 30 || !loop.IsAlive) Assert.Fail("The game did not reach the landing menu");
+                if (clock.Elapsed.TotalSeconds > 30 || !loop.IsAlive) Assert.Fail("The game did not reach " + what);
                 Thread.Sleep(50);
             }
         }
