@@ -24,9 +24,10 @@ namespace GameCore.FSM
             
             if (addToParent)
                 stateMachine.Add(innerModel);
-            // The model starts out inactive and is switched on only when the state is entered.
+            // An owned model starts out inactive and is switched on only when the state is entered.
             innerModel.SafeInit();
-            innerModel.Active = false;
+            if (addToParent)
+                innerModel.Active = false;
         }
 
         public override void Enter(string transition)
