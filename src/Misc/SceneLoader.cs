@@ -95,7 +95,7 @@ namespace GameCore.Misc
         {
             if (unloadSceneIndex >= 0)
             {
-                // if it's not already loaded, this will break. ignore
+                // if it's not already loaded, there is nothing to unload and no operation to wait on
                 if (!SceneLoaded(unloadSceneIndex))
                 {
                     Debug.LogError($"Warning!!" +
@@ -106,7 +106,7 @@ namespace GameCore.Misc
                 AsyncOperation asyncUnload = SceneManager.UnloadSceneAsync(unloadSceneIndex, UnloadSceneOptions.UnloadAllEmbeddedSceneObjects);
 
                 // Wait until the asynchronous unload operation has finished
-                while (!asyncUnload.isDone)
+                while (asyncUnload != null && !asyncUnload.isDone)
                     yield return null;
             }
 
