@@ -30,6 +30,7 @@ namespace GameCore.Input
 		public void Reset()
 		{
 			stepIndex = 0;
+			firstBeforeRan = false;
 		}
 
 		/// <summary>
