@@ -69,9 +69,9 @@ namespace GameCore.Extensions
                 return transform;
 
             var index = children.IndexOf(transform);
-            // Adding Count - 1 is a wrapped step back, so next == true moves to the previous
+            // Adding Count - 1 is a wrapped step back, so next == false moves to the previous
             // index; with 3 children, index 0 goes to 2.
-            index += next ? children.Count - 1 : 1;
+            index += next ? 1 : children.Count - 1;
             index %= children.Count;
             return children[index];
         }
