@@ -32,8 +32,8 @@ namespace GameCore.Extensions
       if (!alreadyComputedFrame)
       {
         frameIndexes[eventSystem] = frameKey;
-        var pointerData = new PointerEventData(EventSystem.current) {position = UnityEngine.Input.mousePosition};
-        EventSystem.current.RaycastAll(pointerData, raycastResultsForEvtSystem);
+        var pointerData = new PointerEventData(eventSystem) {position = UnityEngine.Input.mousePosition};
+        eventSystem.RaycastAll(pointerData, raycastResultsForEvtSystem);
       }
       
       return raycastResultsForEvtSystem;
@@ -62,8 +62,8 @@ namespace GameCore.Extensions
       if (frameIndexes.GetValueOrDefault(eventSystem, -1) != Time.frameCount)
       {
         frameIndexes[eventSystem] = Time.frameCount;
-        var pointerData = new PointerEventData(EventSystem.current) {position = UnityEngine.Input.mousePosition};
-        EventSystem.current.RaycastAll(pointerData, raycastResultsForEvtSystem);
+        var pointerData = new PointerEventData(eventSystem) {position = UnityEngine.Input.mousePosition};
+        eventSystem.RaycastAll(pointerData, raycastResultsForEvtSystem);
       }
       return raycastResultsForEvtSystem;
     }
