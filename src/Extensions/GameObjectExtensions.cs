@@ -7,7 +7,7 @@ namespace GameCore.Extensions
 {
   public static class GameObjectExtensions
   {
-    static readonly Dictionary<EventSystem, float> frameIndexes = new Dictionary<EventSystem, float>();
+    static readonly Dictionary<EventSystem, double> frameIndexes = new Dictionary<EventSystem, double>();
     static readonly Dictionary<EventSystem, List<RaycastResult>> raycastResults = new Dictionary<EventSystem, List<RaycastResult>>();
     
     // can be used in awake to handle the case that hover is already happening while object is enabled
@@ -27,7 +27,7 @@ namespace GameCore.Extensions
       // The cache key is the mouse position, not the frame, so the raycast is redone only when the
       // mouse moves and a scene change under a still cursor is not noticed. Example: (10, 20)
       // gives 500020.
-      var frameKey = UnityEngine.Input.mousePosition.x * (50000f) + UnityEngine.Input.mousePosition.y;
+      var frameKey = UnityEngine.Input.mousePosition.x * (50000.0) + UnityEngine.Input.mousePosition.y;
       var alreadyComputedFrame = frameIndexes.GetValueOrDefault(eventSystem, -1) == frameKey;
       if (!alreadyComputedFrame)
       {
