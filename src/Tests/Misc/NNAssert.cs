@@ -68,8 +68,10 @@ namespace GameCore.Tests.Misc {
     /// First() throw.
     /// </summary>
     public static TilePosition CookObjectTilePositionCurrent(int botIndex) {
-      var cookObjects = CookObjects.AllProgrammablesOrdered();
-      return cookObjects.Skip(botIndex).First().CookObject.TilePositionCurrent;
+      return FromMainThread(() => {
+        var cookObjects = CookObjects.AllProgrammablesOrdered();
+        return cookObjects.Skip(botIndex).First().CookObject.TilePositionCurrent;
+      });
     }
   }
 }
