@@ -1463,6 +1463,7 @@ namespace GameCore.Phases {
 			var cookObject = cookDef.Create();
 			if (cookDef.HasExtraCookDef) ReadObjectWithExtraCookDef(availableCookDefs, cookObject, lineItems);
 			else if (cookDef.HasCookEntity) ReadProgrammableInfo(cookObject, lineItems);
+			else ReadDirection(cookObject, lineItems);
 			
 			CookObjects.Register(cookObject);
 			return cookObject;
