@@ -1068,6 +1068,7 @@ namespace GameCore.Phases {
 				// On the first highlight after the menu opens, the highlight fades in at the item.
 				// Later changes glide it across from its last spot.
 				if (menuJustShown) {
+					menuJustShown = false;
 					highlightTween?.Kill();
 					highlightTween = MenuItemHighlight.DOFade(1, Settings.MenuFadeInDuration);
 					MenuItemHighlight.transform.position = ActiveMenuItem.ViewPosition;
