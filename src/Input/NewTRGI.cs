@@ -356,7 +356,7 @@ namespace GameCore.Input
                 Func(() => Blackboard.BBCmdIndexInt == 6, 44).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_MoveButtons_CodeLeftRight), OnlyAllowCommands(" W")).WithAllowedInputs(11, 40).After(HideTooltip<DisplayRecipes>()),
                 Func(() => isPlayback || isPlaybackPaused, 45).Before(ShowUI<DisplayControls>).WithAllowedInputs(6),
                 Func(() => Blackboard.BBCmdIndexInt > 23, 46).NoInputs(),
-                Func(() => isLayoutFree, 39).WithAllowedInputs(RewiredAction.Cancel),
+                Func(() => isLayoutFree, 47).WithAllowedInputs(RewiredAction.Cancel),
                 new FunctionStep(() => ProgrammedBotIndexIs(1) && Blackboard.BBCmdIndexInt == 5, 48, 49).WithBlockedInputs(21, 22).After(ShowTooltip<DisplayRecipes>(1806,-204, 50)),
                 Func(InstructionsAreGeneric(4, 5, 6, 7), 51).Before(OnlyAllowCommands(" G G")).WithAllowedInputs(28, 40).WithBlockedInputs(21, 22).After(HideTooltip<DisplayRecipes>()),
                 ReversibleFunc(() => isPlayback || isPlaybackPaused, 52).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9),
