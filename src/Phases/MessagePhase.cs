@@ -49,7 +49,7 @@ namespace GameCore.Phases
     {
       View.SetActive(false);
 
-      NNA.LevelStarted(GameStateBlackboard.Level.name);
+      if (!(this is EndMessagePhase)) NNA.LevelStarted(GameStateBlackboard.Level.name);
 
       LevelDef currentRequirements = GameStateBlackboard.Level;
       if (GetMessageTitle(currentRequirements).IsNullOrEmpty() && GetMessageDescription(currentRequirements).IsNullOrEmpty())
