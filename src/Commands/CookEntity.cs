@@ -264,7 +264,7 @@ namespace GameCore.Commands {
     }
 
     public void FinalizeBump() {
-      bumpTween?.Kill(false);
+      bumpTween?.Kill(true);
       bumpTween = null;
     }
 

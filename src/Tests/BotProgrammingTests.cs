@@ -163,6 +163,25 @@ namespace GameCore.Tests
     }
 
     [Test]
+    public void TestProgrammingBumpAgainDuringBumpKeepsTile ()
+    {
+      LoadFor (9);
+
+      fn.BotAt (x: -1, y:-1).DefineMenuRow ("bot").DefineMenuRow ("chicken")
+      .PlaceAt ("chicken", -1, 1).ResetMenuRemember ()
+      .StartProgramBot (0).Up(1);
+
+      // Pushing into the chicken again while the last bump still plays must bring the bot back
+      // to the middle of its tile.
+      fn.WithDelay (1).Up (3).ResetDelay ().WaitTime (200);
+      var position = NNAssert.FromMainThread (() => FirstCookObject ().position);
+      fn.Cancel();
+
+      Assert.AreEqual (-1f, position.x, 1e-4f);
+      Assert.AreEqual (0f, position.z, 1e-4f);
+    }
+
+    [Test]
     public void TestProgrammingRotateWhileProgramming ()
     {
       LoadFor (9);
