@@ -42,8 +42,9 @@ namespace GameCore.Commands {
     public CookEntity LinkedTo {
       get => linkedTo;
       // Setting a new link first unregisters from the old source, then replaces our commands with
-      // generated copies of the source's and adopts its loop start; clearing the link keeps the
-      // copies but marks them as user-owned again.
+      // generated copies of the source's and adopts its loop start, and relinks our own link
+      // targets so they mirror the new commands; clearing the link keeps the copies but marks them
+      // as user-owned again.
       set {
         if (linkedTo != null) linkedTo.UnregisterLinkTarget(this);
         linkedTo = value;
@@ -55,6 +56,7 @@ namespace GameCore.Commands {
           LinkedTo.Commands.Each(x => AddCommand(x, true));
 
           loopStart = LinkedTo.loopStart;
+          LinkTargets.ToList().Each(x => x.LinkedTo = this);
         } else {
           InternalCommands.Each(x => x.Generated = false);
         }

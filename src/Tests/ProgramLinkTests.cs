@@ -47,6 +47,32 @@ namespace GameCore.Tests
 		}
 
 		[Test]
+		public void TestProgramLinkChainFollowsRelink()
+		{
+			LoadFor(18, false, "");
+
+			fn
+				.DefineMenuRow("bot")
+				.DefineMenuRow("beef")
+				.PlaceGrid(-3, -1, 1, "beef", "bot", "bot", "bot")
+				.ClearMenuDefinition()
+				.DefineMenuRow("", "", "", "link")
+				.ResetMenuRemember();
+
+			fn.ProgramBot("ULLRRWE");
+			// The third bot follows the second, which follows the first.
+			fn.CursorAt(-3, -3).SelectMenuItem("link").Up().Select();
+			fn.CursorAt(-3, -4).SelectMenuItem("link").Up().Select();
+			AssertProgramCommands("gGgLgMgRgRgWgMgL", 1, 2);
+
+			// Flipping the middle link relinks it; the bot linked to it must hold the flipped
+			// program alone, not the old one with the new one after it.
+			fn.ResetMenuRemember().ClearMenuDefinition().DefineMenuRow("flip_left_right");
+			fn.CursorAt(-3, -3).SelectMenuItem("flip_left_right");
+			AssertProgramCommands("gGgRgMgLgLgWgMgR", 1, 2);
+		}
+
+		[Test]
 		public void TestProgramLinkRailbot()
 		{
 			LoadFor(18, false, "");
