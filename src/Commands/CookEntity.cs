@@ -125,7 +125,8 @@ namespace GameCore.Commands {
 
     /// <summary>
     /// Linked entities store a duplicate rather than the source's instance, so per-command playback
-    /// state is not shared; the same command is then forwarded to our own link targets.
+    /// state is not shared; the same command is then forwarded, marked generated, to our own link
+    /// targets.
     /// </summary>
     public void AddCommand(CookCommand command, bool forceGenerated = false) {
       if (LinkedTo != null)
@@ -134,7 +135,7 @@ namespace GameCore.Commands {
       if (forceGenerated) command.Generated = true;
       InternalCommands.Add(command);
 
-      LinkTargets.Each(x => x.AddCommand(command));
+      LinkTargets.Each(x => x.AddCommand(command, true));
       Version++;
     }
 
