@@ -90,13 +90,13 @@ namespace GameCore.Commands
         }
 
         /// <summary>
-        /// Valid only when the tile ahead is inside the play space and nothing in front of it
-        /// counts as an obstacle.
+        /// Valid only when the tile one step in Direction, the tile moved to, is inside the play
+        /// space and holds no obstacle.
         /// </summary>
         public override bool IsValidNow(CookObject cookObject, RotationOverride rotationOverride = null)
         {
-            var obstacleInFront = CookObjects.InFrontOf(cookObject).Any(x => x.IsObstacle());
-            return cookObject.TilePositionForward.InPlaySpace() && !obstacleInFront;
+            var obstacleInFront = CookObjects.ObstacleExistsInFrontOf(cookObject.TilePositionCurrent, Direction);
+            return new TilePosition(cookObject, Direction).InPlaySpace() && !obstacleInFront;
         }
     }
 }
