@@ -44,7 +44,8 @@ namespace GameCore.Commands
                 // The child is chosen once, on the first forward run, so replays and redo reuse
                 // the same object.
                 if (child == null)
-                    child = ApplicableCookObjects(cookObject).FirstOrDefault(x => x.CanBePickedUpNow());
+                    child = ApplicableCookObjects(cookObject)
+                        .FirstOrDefault(x => x.CanBePickedUpNow() && x.Parent != null && x.Parent.AllowsChildPickup());
 
                 previousParent = child.Parent;
                 previousParent.UsedThisTurn = true;
