@@ -406,7 +406,7 @@ namespace GameCore.Core
             {
                 ingredientStackSize++;
                 o = o.Parent;
-            } while (o.Parent != null && o.CookDef.CanBePickedUp);
+            } while (o != null && o.Parent != null && o.CookDef.CanBePickedUp);
 
             return ingredientStackSize;
         }
