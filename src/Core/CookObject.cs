@@ -320,8 +320,8 @@ namespace GameCore.Core
 
             View.UpdateCyclesAndFreshnessDisplay();
 
-            // Only an exact zero turns the item into garbage; a step from 1 to -1 skips it.
-            if (Freshness == 0)
+            // Reaching zero or below turns the item into garbage, so a step from 1 to -1 does too.
+            if (Freshness <= 0)
             {
                 var cookDef = Settings.Instance.GarbageCookDef;
                 CookDef = cookDef;
