@@ -57,8 +57,10 @@ namespace GameCore.Core
             get => isFixed;
             set
             {
+                // The icon is added only when the flag turns on, not when it is cleared or set again.
+                if (value && !isFixed)
+                    AddFixedIcon();
                 isFixed = value;
-                AddFixedIcon();
             }
         }
 
