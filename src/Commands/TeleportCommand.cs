@@ -60,7 +60,8 @@ namespace GameCore.Commands
 
         public override void Lerp(CookObject cookObject, float lerp)
         {
-            if (toTeleport == null) return;
+            // Nothing moves when Enter found no target, as with a single teleport.
+            if (toTeleport == null || targetIndex < 0) return;
             // Scaling by 1.1 ends the motion a little early and holds the last pose.
             lerp *= 1.1f;
             lerp = Mathf.Clamp(lerp, 0f, 1f);
