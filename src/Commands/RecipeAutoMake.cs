@@ -59,10 +59,11 @@ namespace GameCore.Commands
                 var indexOfLast = previousDetails.FindIndex(x => x.TurnCounter == turnCounter - 1);
                 if (indexOfLast != -1)
                 {
-                    // Each returns items that are not found as null.
+                    // Items that are not found come back as null and are skipped; they still count
+                    // toward the entries removed.
                     var objs = previousDetails.Where(x => x.TurnCounter == turnCounter - 1).Select(FindCookObject);
-                    objs.Each(x => x.IncrementCyclesDoneThisTurn(false));
-                    objs.Each(x => x.DecrementCyclesUntilReady(false));
+                    objs.Each(x => x?.IncrementCyclesDoneThisTurn(false));
+                    objs.Each(x => x?.DecrementCyclesUntilReady(false));
                     previousDetails.RemoveRange(indexOfLast, objs.Count());
                 }
             }
