@@ -81,7 +81,7 @@ namespace GameCore.Commands
 
                 var cookDefs = new List<CookDef>();
 
-                while (child.CookDef.CanBePickedUp)
+                while (child != null && child.CookDef.CanBePickedUp)
                 {
                     cookDefs.Add(child.CookDef);
                     // Ends on the lowest pickable item that still has a parent. That item is the
