@@ -99,6 +99,7 @@ namespace GameCore.Commands
                 if (recipe == null)
                 {
                     Debug.LogError("No recipe");
+                    oldLastIngredient = null;
                     return;
                 }
 
@@ -188,12 +189,12 @@ namespace GameCore.Commands
         }
 
         /// <summary>
-        /// Swaps the new stack out and the original stack back in.
+        /// Swaps the new stack out and the original stack back in; nothing when no recipe was made.
         /// </summary>
         public void Backward2()
         {
-            newLastIngredient.ToGraveyard();
-            oldLastIngredient.FromGraveyard();
+            newLastIngredient?.ToGraveyard();
+            oldLastIngredient?.FromGraveyard();
         }
     }
 }
