@@ -31,10 +31,12 @@ namespace GameCore.Commands
             base.Exit(cookObject, forward);
 
             // The follow-up runs only when valid, and only then is it recorded, so undo skips it
-            // when it never happened.
+            // when it never happened. A redo reuses the recorded follow-up, which swaps back the
+            // ingredients it made before instead of building new ones.
             if (forward)
             {
-                var follow = new CookSecondaryActionCommand {OperatesOnSameTile = OperatesOnSameTile};
+                var follow = wrapped ?? new CookSecondaryActionCommand {OperatesOnSameTile = OperatesOnSameTile};
+                wrapped = null;
                 if (follow.IsValidNow(cookObject))
                 {
                     wrapped = follow;
