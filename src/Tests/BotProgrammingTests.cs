@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GameCore.Extensions;
 using GameCore.GridObjects;
 using GameCore.Tests.Misc;
@@ -35,6 +36,21 @@ namespace GameCore.Tests
       AssertCursorIndex(6);
 
       fn.Cancel();
+    }
+
+    [Test]
+    public void TestProgrammingShowsRowLabelWithCommandCount()
+    {
+      LoadFor (9);
+
+      fn.BotAt (x:-1, y:-3).ProgramBot ("UUR", 0);
+
+      // The bot's timeline row shows its number and its command count as it grows.
+      var label = NNAssert.FromMainThread (() => GameMain.Instance.ViewMarkerFor ("TimelineCanvas")
+        .GetComponentsInChildren<Transform> (true).First (x => x.name == "Label"));
+      Assert.IsTrue (NNAssert.FromMainThread (() => label.gameObject.activeInHierarchy));
+      Assert.AreEqual ("1", NNAssert.FromMainThread (() => label.Find ("ActualLabel").GetComponent<TMPro.TextMeshProUGUI> ().text));
+      Assert.AreEqual ("[3]", NNAssert.FromMainThread (() => label.Find ("InstructionCount").GetComponent<TMPro.TextMeshProUGUI> ().text));
     }
 
     [Test]

@@ -121,7 +121,8 @@ namespace GameCore.UI
 
 			layoutPhase = GameMain.Find<LayoutPhase>();
 			label = itemTransform.Find("Label").GetComponent<RectTransform>();
-			label.gameObject.SetActive(false);
+			// The label shows while the row does, as OnActiveChanged keeps it.
+			label.gameObject.SetActive(active);
 			labelText = label.Find("ActualLabel").GetComponent<TextMeshProUGUI>();
 			instructionCountText = label.Find("InstructionCount").GetComponent<TextMeshProUGUI>();
 			labelFlipUpDown = label.Find("FlipUpDown").gameObject;
