@@ -7,7 +7,7 @@ namespace GameCore.Tests
 	{
 		void TestStartMessage(int levelIndex, string text)
 		{
-			DemoOrFullLevel(levelIndex, demo: false, "", demoTips: false);
+			DemoOrFullLevel(levelIndex, demo: false, "", skipMessage: false);
 			// Waits for the start message to appear; asserting at once could fail before it is
 			// shown.
 			fn.WaitNFrames(10);

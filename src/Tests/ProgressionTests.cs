@@ -17,7 +17,7 @@ namespace GameCore.Tests
 		void TestLevel01SlicedAvocado(bool demo)
 		{
 			// A null save means the level's default layout; playback alone solves level 1.
-			DemoOrFullLevel(1, demo, null, demoTips: true);
+			DemoOrFullLevel(1, demo, null, skipMessage: true);
 			fn.Playback().Faster().WaitForLevelSelection();
 		}
 		#endregion
@@ -28,7 +28,7 @@ namespace GameCore.Tests
 
 		void TestLevel02Avocado(bool demo)
 		{
-			DemoOrFullLevel(2, demo, null, demoTips: true);
+			DemoOrFullLevel(2, demo, null, skipMessage: true);
 			// The second argument is the bot's index, not a count.
 			fn.ProgramBot("LLRRRRRRLLLL", 0)
 				.Playback().Faster().WaitForLevelSelection()
@@ -42,7 +42,7 @@ namespace GameCore.Tests
 
 		void TestLevel03SlicedAvocadoAndCutFish(bool demo)
 		{
-			DemoOrFullLevel(3, demo, null, demoTips: true);
+			DemoOrFullLevel(3, demo, null, skipMessage: true);
 			fn.ProgramBot("LLLDDDRRRRE", 1)
 				.Playback().Faster().WaitForLevelSelection()
 				;
@@ -55,7 +55,7 @@ namespace GameCore.Tests
 
 		void TestLevel04BoiledRiceAndPeeledShrimp(bool demo)
 		{
-			DemoOrFullLevel(4, demo, null, demoTips: true);
+			DemoOrFullLevel(4, demo, null, skipMessage: true);
 			// A tutorial-driven level: each program is entered only after the given objective
 			// appears, and the playback waits for it.
 			fn
@@ -75,7 +75,7 @@ namespace GameCore.Tests
 
 		void TestLevel05PeeledShrimp(bool demo)
 		{
-			DemoOrFullLevel(5, demo, null, demoTips: true);
+			DemoOrFullLevel(5, demo, null, skipMessage: true);
 			// Places the three stations, then the bot at (0,-2); SelectMenuItem(0,1) appears
 			// twice, the second time on the cell where the bot was just placed.
 			fn
@@ -100,7 +100,7 @@ namespace GameCore.Tests
 
 		void TestLevel06MapleBeans(bool demo)
 		{
-			DemoOrFullLevel(6, demo, null, demoTips: true);
+			DemoOrFullLevel(6, demo, null, skipMessage: true);
 			// Clears the preset objects so the cells placed below are free.
 			fn.RemoveAllObjects();
 			fn
@@ -121,7 +121,7 @@ namespace GameCore.Tests
 
 		void TestLevel07Nigiri(bool demo)
 		{
-			DemoOrFullLevel(7, demo, null, demoTips: true);
+			DemoOrFullLevel(7, demo, null, skipMessage: true);
 			fn.RemoveAllObjects()
 				.DefineMenuRow("bot")
 				.DefineMenuRow("fish", "rice")

@@ -23,7 +23,7 @@ namespace GameCore.Tests
 		[Test]
 		public void TestLevel06MapleBeansWithUndo()
 		{
-			DemoOrFullLevel(6, demo: false, null, demoTips: true);
+			DemoOrFullLevel(6, demo: false, null, skipMessage: true);
 			fn.RemoveAllObjects();
 			fn
 			.CursorAt(-5, -3).SelectMenuItem(0, 1)
@@ -64,7 +64,7 @@ namespace GameCore.Tests
 
 		void TestLevel06MapleBeansWithUndoRedo(int count)
 		{
-			DemoOrFullLevel(6, demo: false, null, demoTips: true);
+			DemoOrFullLevel(6, demo: false, null, skipMessage: true);
 			fn.RemoveAllObjects();
 			fn
 			.CursorAt(-5, -3).SelectMenuItem(0, 1)
@@ -83,7 +83,7 @@ namespace GameCore.Tests
 		[Test]
 		public void TestLevel07NigiriWithUndo()
 		{
-			DemoOrFullLevel(7, demo: false, null, demoTips: true);
+			DemoOrFullLevel(7, demo: false, null, skipMessage: true);
 			fn.RemoveAllObjects()
 				.DefineMenuRow("bot")
 				.DefineMenuRow("fish", "rice")
@@ -124,7 +124,7 @@ namespace GameCore.Tests
 
 		void TestLevel07NigiriWithUndoRedo(int count)
 		{
-			DemoOrFullLevel(7, demo: false, null, demoTips: true);
+			DemoOrFullLevel(7, demo: false, null, skipMessage: true);
 			fn.RemoveAllObjects()
 				.DefineMenuRow("bot")
 				.DefineMenuRow("fish", "rice")

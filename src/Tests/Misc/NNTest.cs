@@ -104,8 +104,8 @@ namespace GameCore.Tests.Misc {
     }
     protected void LoadFor(int levelIndex) => LoadFor(levelIndex, false, "");
     
-    protected void DemoOrFullLevel(int levelIndex, bool demo, string saveText = null, bool demoTips = true) {
-      Level(levelIndex, demo ? "ProgressionDemo" : "ProgressionFull", saveText, demoTips);
+    protected void DemoOrFullLevel(int levelIndex, bool demo, string saveText = null, bool skipMessage = true) {
+      Level(levelIndex, demo ? "ProgressionDemo" : "ProgressionFull", saveText, skipMessage);
     }
 
     protected void TestLevel(int levelIndex) {
