@@ -213,7 +213,7 @@ namespace GameCore.Tests
 				.DefineMenuRow("rotate_left", "rotate_up", "rotate_right", "rotate_down");
 			fn.BotAt(1, 1, 0);
 
-			// A new bot faces Up, so "rotate_up" at line 193 is a real change from Left and gets
+			// A new bot faces Up, so "rotate_up" is a real change from Left and gets
 			// its own history entry.
 			AssertFirstCookObjectOrientation(Extensions.BotDirection.Up);
 			fn.SelectMenuItem("rotate_left");
