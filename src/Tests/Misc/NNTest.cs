@@ -61,7 +61,7 @@ namespace GameCore.Tests.Misc {
       ((NewTRGI)GameInput.Instance).OverrideRewiredGameInput(runningInput);
       
       // Five frames between simulated inputs.
-      this.fluentNoodles = new FluentNoodles(runningInput, 5);
+      this.fluentNoodles = new FluentNoodles(runningInput, FluentNoodles.DEFAULT_FRAME_DELAY);
       fluentNoodles.ClearMenuDefinition();
       
       Debug.LogError("Executing test: "+TestContext.CurrentContext.Test.MethodName);
