@@ -7,17 +7,15 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> s_queued = new HashSet<KeyCode>();
         private static HashSet<KeyCode> s_down = new HashSet<KeyCode>();
-        private static HashSet<KeyCode> s_up = new HashSet<KeyCode>();
 
         internal static void Queue(KeyCode key)
         {
             lock (s_queued) s_queued.Add(key);
         }
 
-        /// <summary>Queued presses are down (and held) this frame; last frame's presses are up.</summary>
+        /// <summary>Queued presses are down (and held) this frame.</summary>
         internal static void BeginFrame()
         {
-            s_up = s_down;
             lock (s_queued)
             {
                 s_down = new HashSet<KeyCode>(s_queued);
@@ -32,7 +30,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => s_down.Contains(key);
         public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
         public static bool anyKeyDown => s_down.Count > 0;
         public static string inputString { get; private set; } = "";
         public static bool GetMouseButton(int button) => false;
