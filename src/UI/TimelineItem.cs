@@ -21,7 +21,7 @@ namespace GameCore.UI
 		private CookCommand previousCommand;
 		private GameObject icon;
 		private RawImage[] rawImages;
-		private RawImage[] rawImagesNoTint;
+		private RawImage[] tintedRawImages;
 		private LayoutPhase layoutPhase;
 
 		public TimelineItem(GameObject view) : base(true)
@@ -68,7 +68,7 @@ namespace GameCore.UI
 			var isPlayback = GameStateMachine.Instance.IsDuringPlayBack;
 			var isEditing = layoutPhase.IsEditingCode;
 			var color = TimelineRow.TimelineColor(isPlayback, isEditing, isBot, isCopy);
-			rawImagesNoTint.Each(x => x.color = color);
+			tintedRawImages.Each(x => x.color = color);
 		}
 
 		private void BuildItem()
@@ -81,7 +81,7 @@ namespace GameCore.UI
 				Command.AdjustTimelineItem(icon);
 				rawImages = icon.GetComponentsInChildren<RawImage>();
 				// Images whose name contains "NoTint" keep their prefab colour.
-				rawImagesNoTint = rawImages.Where(x => !x.name.Contains("NoTint")).ToArray();
+				tintedRawImages = rawImages.Where(x => !x.name.Contains("NoTint")).ToArray();
 			}
 			else Debug.LogError($"Prefab null for: {Command}");
 		}
