@@ -264,10 +264,10 @@ namespace GameCore.UI
 
 		private void RefreshPosition()
 		{
-			var cookEntity = Bot == Blackboard.SelectedCookEntity;
+			var isSelected = Bot == Blackboard.SelectedCookEntity;
 			var hasSelection = Blackboard.SelectedCookEntity != null;
 			// While another bot is selected, this row's caret parks at column 0.
-			var index = hasSelection && !cookEntity ? 0 : Bot.IndexFor(Blackboard.BBCmdIndex);
+			var index = hasSelection && !isSelected ? 0 : Bot.IndexFor(Blackboard.BBCmdIndex);
 			if (lastIndexFor != index)
 			{
 				lastIndexFor = index;
@@ -277,7 +277,7 @@ namespace GameCore.UI
 			var duringPlayback = GameStateMachine.Instance.IsDuringPlayBack;
 			var editingCode = layoutPhase.IsEditingCode;
 
-			var color = TimelineColor(duringPlayback, editingCode, cookEntity, false);
+			var color = TimelineColor(duringPlayback, editingCode, isSelected, false);
 			//Make the caret, which is yellow, not really change when selected
 			caret.color = Color.Lerp(color, Color.white, 0.95f);
 			caret.gameObject.SetActive(!input.GetButton(t.RMB));
