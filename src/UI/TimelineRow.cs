@@ -229,10 +229,10 @@ namespace GameCore.UI
 		private void RefreshLabel()
 		{
 			var programmables = Core.CookObjects.OrderedProgrammables();
-			var linkNumber = Bot.LinkedTo ?? Bot;
+			var leader = Bot.LinkedTo ?? Bot;
 			// Linked bots show their leader's number, so a row and its leader share a label. The
 			// label counts from 1.
-			var labelNumber = (System.Array.IndexOf(programmables, linkNumber)) + 1;
+			var labelNumber = (System.Array.IndexOf(programmables, leader)) + 1;
 			if (lastLabelNumber != labelNumber)
 			{
 				lastLabelNumber = labelNumber;
