@@ -64,10 +64,10 @@ namespace GameCore.UI
 				return;
 			var isCopy = Command.Generated;
 			// Parent must be a TimelineRow. Any other parent throws here.
-			var isBot = (Parent as TimelineRow).Bot == Blackboard.SelectedCookEntity;
+			var isSelected = (Parent as TimelineRow).Bot == Blackboard.SelectedCookEntity;
 			var isPlayback = GameStateMachine.Instance.IsDuringPlayBack;
 			var isEditing = layoutPhase.IsEditingCode;
-			var color = TimelineRow.TimelineColor(isPlayback, isEditing, isBot, isCopy);
+			var color = TimelineRow.TimelineColor(isPlayback, isEditing, isSelected, isCopy);
 			tintedRawImages.Each(x => x.color = color);
 		}
 
