@@ -106,12 +106,12 @@ namespace GameCore.UI.OptionsMenu {
         }
 
         private void MenuUpOrDown(int delta) {
-            var targetIndex = menuIndex;
+            var startIndex = menuIndex;
             // Skips non-interactable items; stopping back at the start position prevents an
             // endless loop when none is interactable.
             do {
                 menuIndex = (menuIndex + delta) % Children.Count;
-            } while ((menuIndex != targetIndex) && !((OptionsMenuItem) Children[menuIndex]).Interactable);
+            } while ((menuIndex != startIndex) && !((OptionsMenuItem) Children[menuIndex]).Interactable);
 
             Sounds.Play(RegularSfx.OptionsMenuUpDown);
         }
