@@ -108,11 +108,11 @@ namespace GameCore.UI
                     var cmd = allBots[y].Commands.Any() ? allBots[y].SafeCommandAt((currentIndexFloor + x) % allBots[y].CommandCount) : null;
                     // Cells are stored column by column, with rows in order inside each column,
                     // which matches the grid constraint set to the row count.
-                    var c = timelineCells[x * numberOfRows + y];
-                    c.MainImage.enabled = cmd != null;
-                    c.SecondaryImage.enabled = false;
+                    var cell = timelineCells[x * numberOfRows + y];
+                    cell.MainImage.enabled = cmd != null;
+                    cell.SecondaryImage.enabled = false;
                     if (cmd != null)
-                        c.MainImage.texture = cmd.GetTimelineIcon(Settings.Instance);
+                        cell.MainImage.texture = cmd.GetTimelineIcon(Settings.Instance);
                 }
             }
             // Cells past this range, left by more bots or a wider canvas before, show nothing.
