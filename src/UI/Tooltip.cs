@@ -162,8 +162,8 @@ namespace GameCore.UI {
                 }
                 return;
             }
-            foreach (var pair in raycastResults) {
-                var go = pair.gameObject;
+            foreach (var result in raycastResults) {
+                var go = result.gameObject;
                 // Objects never passed to Allow count as allowed; only an explicit false blocks
                 // them.
                 if (registeredTooltips.ContainsKey(go) && (!allowedTooltips.ContainsKey(go) || allowedTooltips[go])) {
