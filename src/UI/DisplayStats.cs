@@ -128,7 +128,7 @@ namespace GameCore.UI
             Subscribe<GoalsUpdatedEvent>(OnGoalsUpdated);
         }
 
-        private void OnGoalsUpdated(GoalsUpdatedEvent obj)
+        private void OnGoalsUpdated(GoalsUpdatedEvent evt)
         {
             activeIngredients.Clear();
         }
