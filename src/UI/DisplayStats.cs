@@ -310,12 +310,12 @@ namespace GameCore.UI
             Subscribe<ProgramSizeEvent>(UpdateProgramSize);
         }
 
-        protected virtual void UpdateProgramSize(ProgramSizeEvent x)
+        protected virtual void UpdateProgramSize(ProgramSizeEvent pse)
         {
             var maxProgramSize = GameStateBlackboard.Level.MaxCmdAllBots;
             // The "/max" part appears only when the level has a positive limit, so 7 shows as
             // "7/10" or "7".
-            valueText.text = $"{x.ProgramSize}{(maxProgramSize > 0 ? "/" + maxProgramSize : "")}";
+            valueText.text = $"{pse.ProgramSize}{(maxProgramSize > 0 ? "/" + maxProgramSize : "")}";
         }
     }
     
