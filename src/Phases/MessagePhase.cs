@@ -172,7 +172,7 @@ namespace GameCore.Phases
       if (!acceptingInput)
         return;
 
-      if (MouseOkClick() || input.GetButtonDown(RewiredAction.Select) || input.GetButtonDown(52))
+      if (MouseOkClick() || input.GetButtonDown(RewiredAction.Select) || input.GetButtonDown(Actions.Menu))
       {
         TransitionForward();
         Sounds.Play(RegularSfx.DialogDismiss);
@@ -181,7 +181,7 @@ namespace GameCore.Phases
 
     bool MouseOkClick()
     {
-      return okButton.IsMouseOverThis() && input.GetButtonDown(40);
+      return okButton.IsMouseOverThis() && input.GetButtonDown(RewiredAction.Click);
     }
 
   }

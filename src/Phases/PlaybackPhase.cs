@@ -211,11 +211,11 @@ namespace GameCore.Phases
       // first.
       bool wasPausedState = (state == PlaybackState.Paused || phaseJustStarted);
 
-      if (input.GetButtonDown(RewiredAction.Cancel) || input.GetButtonDown(41))
+      if (input.GetButtonDown(RewiredAction.Cancel) || input.GetButtonDown(RewiredAction.MouseRightButton))
       {
         TransitionBack();
       }
-      else if (input.GetButtonDown(6) && !phaseJustStarted && cmdIndex < hardCycleMax && (state == PlaybackState.Paused || state == PlaybackState.PlayingForward))
+      else if (input.GetButtonDown(RewiredAction.Playback) && !phaseJustStarted && cmdIndex < hardCycleMax && (state == PlaybackState.Paused || state == PlaybackState.PlayingForward))
       {
         // From pause, this resumes with no cap. While playing, it caps at the next whole command
         // so playback stops there.
@@ -229,27 +229,27 @@ namespace GameCore.Phases
           cycleMax = Mathf.Min(cmdIndex + 1, hardCycleMax);
       }
 
-      else if (state == PlaybackState.Paused && input.GetButton(9) && cmdIndex < hardCycleMax)
+      else if (state == PlaybackState.Paused && input.GetButton(RewiredAction.StepRight) && cmdIndex < hardCycleMax)
       {
         ResetCycleCap();
         // Single step forward: play to the next whole command, then pause.
         cycleMax = Mathf.Min(cmdIndex + 1, hardCycleMax);
         StatePlayingForward(true);
       }
-      else if (state == PlaybackState.Paused && input.GetButton(8) && cmdIndex > 0)
+      else if (state == PlaybackState.Paused && input.GetButton(RewiredAction.StepLeft) && cmdIndex > 0)
       {
         ResetCycleCap();
         // Single step back: rewind to the previous whole command, then pause.
         cycleMin = cmdIndex - 1;
         StatePlayingBackward();
       }
-      else if (state == PlaybackState.PlayingForward && input.GetButtonDown(9))
+      else if (state == PlaybackState.PlayingForward && input.GetButtonDown(RewiredAction.StepRight))
       {
         // While playing, these buttons move the extra BPM index one step from the actual one
         // instead of stepping.
         Blackboard.PlaybackExtraBpmIndex = Blackboard.ActualPlaybackExtraBpmIndex + 1;
       }
-      else if (state == PlaybackState.PlayingForward && input.GetButtonDown(8))
+      else if (state == PlaybackState.PlayingForward && input.GetButtonDown(RewiredAction.StepLeft))
       {
         Blackboard.PlaybackExtraBpmIndex = Blackboard.ActualPlaybackExtraBpmIndex - 1;
       }
