@@ -77,8 +77,8 @@ namespace GameCore.Phases.Undo
 
         public override string ToString()
         {
-            string horA = UndoLoc(isAdd ? "AddObject" : "RemoveObject");
-            return string.Format(horA, cookDef.NameForUndo(extraCookDef));
+            string format = UndoLoc(isAdd ? "AddObject" : "RemoveObject");
+            return string.Format(format, cookDef.NameForUndo(extraCookDef));
         }
 
         /// <summary>
