@@ -274,8 +274,8 @@ namespace GameCore.Phases {
 		private void StartEditingCode(CookObject cookObject) {
 			if (state != LayoutState.EditCode) {
 				// A bot edited for the first time starts at command 0.
-				var lastEditLOcation = LastEditLocations.ContainsKey(cookObject.Entity.Id) ? LastEditLocations[cookObject.Entity.Id] : 0;
-				Perform(new StartCodingLayoutStateUndoOp(cookObject, lastEditLOcation));
+				var lastEditLocation = LastEditLocations.ContainsKey(cookObject.Entity.Id) ? LastEditLocations[cookObject.Entity.Id] : 0;
+				Perform(new StartCodingLayoutStateUndoOp(cookObject, lastEditLocation));
 				UpdateCursor(Cursor.visible);
 			}
 		}
