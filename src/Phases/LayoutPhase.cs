@@ -1506,7 +1506,7 @@ namespace GameCore.Phases {
 			}
 		}
 
-		private static void ReadCommands(CookEntity commands, string[] lineItems) {
+		private static void ReadCommands(CookEntity cookEntity, string[] lineItems) {
 			// Index 7 holds the command string. A bot saved without commands writes "id,," and
 			// splits to seven fields, so it stops here with no commands and the default loop
 			// start.
@@ -1521,12 +1521,12 @@ namespace GameCore.Phases {
 			// generated. An odd trailing character is dropped by the integer division.
 			for (int i = 0; i < commandLetter.Length / 2; i++) {
 				var generated = commandLetter[2 * i] == 'g';
-				var cookCommand = new CookEntityFactory().CommandForLetter(commandLetter[2 * i + 1], commands.IsRailBot);
+				var cookCommand = new CookEntityFactory().CommandForLetter(commandLetter[2 * i + 1], cookEntity.IsRailBot);
 				cookCommand.Generated = generated;
-				commands.AddCommand(cookCommand, false);
+				cookEntity.AddCommand(cookCommand, false);
 			}
 
-			commands.LoopStart = loopStart;
+			cookEntity.LoopStart = loopStart;
 		}
 
 		private static void ReadDirection(CookObject cookObject, string[] lineItems) {
