@@ -551,16 +551,16 @@ namespace GameCore.Phases {
 		}
 
 		private void MouseInputWhenCoding(bool leftClick) {
-			var input = mouseCursor.TilePosition();
-			if (!input.InPlaySpace()) return;
+			var mousePos = mouseCursor.TilePosition();
+			if (!mousePos.InPlaySpace()) return;
 
 			var notGenerated = new TilePosition(programmable.CookObject, false);
 			var generated = new TilePosition(programmable.CookObject, true);
 
-			if (input.Equals(notGenerated)) {
+			if (mousePos.Equals(notGenerated)) {
 				SetCursorIcon(Settings.MenuProgramWaitTexture);
 				if (leftClick) AddWaitCommandOrDroneCommand();
-			} else if (input.Equals(generated) && CookObjects.ObstacleExistsInFrontOf(programmable.CookObject.TilePositionCurrent, programmable.CookObject.Direction) &&
+			} else if (mousePos.Equals(generated) && CookObjects.ObstacleExistsInFrontOf(programmable.CookObject.TilePositionCurrent, programmable.CookObject.Direction) &&
 					   (programmable.IsRegularBot || programmable.IsRailBot)) {
 				SetCursorIcon(Settings.MenuProgramGenericTexture);
 				if (leftClick) {
