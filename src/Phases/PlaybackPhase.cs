@@ -125,9 +125,9 @@ namespace GameCore.Phases
       InvokeLater.Invoke(NavigateToNextLevel, Settings.RequirementsMetDelay);
     }
 
-    private void OnPostScoresFailure(string x)
+    private void OnPostScoresFailure(string error)
     {
-      Debug.LogError("Post scores error:" + x);
+      Debug.LogError("Post scores error:" + error);
       NavigateToNextLevel();
     }
 
