@@ -73,10 +73,10 @@ namespace GameCore.Phases
             RedBus.DirectPublish(new GameStateEvent(GameStateEnum.LevelMessage));
         }
 
-        private void PhaseTransition(PhaseTransitionEvent obj)
+        private void PhaseTransition(PhaseTransitionEvent pte)
         {
             // At most one transition per frame; the flag is cleared at the start of each Update.
-            if (transitionedThisFrame || NextOrPreviousWouldGoOutOfBounds(obj)) return;
+            if (transitionedThisFrame || NextOrPreviousWouldGoOutOfBounds(pte)) return;
             
             transitionedThisFrame = true;
         }
