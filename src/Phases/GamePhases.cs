@@ -64,7 +64,7 @@ namespace GameCore.Phases
             RedBus.DirectPublish(new GoalsUpdatedEvent(GameStateBlackboard.Level.Requirements));
 
             // Disable/enable objects per-level
-            objectsToDisable.Each(x1 => x1.SetActive(GameStateBlackboard.Level.ToDisable.Contains(x1.name) == false));
+            objectsToDisable.Each(x => x.SetActive(GameStateBlackboard.Level.ToDisable.Contains(x.name) == false));
 
             // Re-broadcast so prompts in the new scene match the last-used input device.
             Publish(new InputMethodChangedEvent(input.WasController()));
