@@ -61,7 +61,7 @@ namespace GameCore.Phases
             var currentBucket = Mathf.Clamp(Mathf.CeilToInt((float) HistogramValues.BucketCount * (values.Current - values.Min) / (values.Max - values.Min)) - 1, 0,
                 HistogramValues.BucketCount - 1);
             // Floor of 1 keeps the height ratio finite when every bucket is 0.
-            var maxBucket = Mathf.Max((float) values.BucketCounts.Max(), 1f);
+            var maxBucket = Mathf.Max(values.BucketCounts.Max(), 1f);
             
             // Update cute little bars
             images.EachWithIndex((image, i) => UpdateHistogramBarTweened(image, i, maxBucket,
@@ -69,7 +69,7 @@ namespace GameCore.Phases
             
             // Update labels to show the min/max
             labels.EachWithIndex((t, i) => t.text =
-                Mathf.RoundToInt(Mathf.Lerp((float)values.Min, (float)values.Max, i / (labels.Length - 1f))).ToString());
+                Mathf.RoundToInt(Mathf.Lerp(values.Min, values.Max, i / (labels.Length - 1f))).ToString());
         }
 
         private void UpdateHistogramBarTweened(Image image, int i, float maxBucket, bool currentBucket,

@@ -57,7 +57,7 @@ namespace GameCore.Phases
             var currentBucket = Mathf.Clamp(Mathf.CeilToInt((float) HistogramValues.BucketCount * (values.Current - values.Min) / (values.Max - values.Min)) - 1, 0,
                 HistogramValues.BucketCount - 1);
             // At least 1 so an all-zero histogram draws empty bars without dividing by zero.
-            var maxBucket = Mathf.Max((float) values.BucketCounts.Max(), 1f);
+            var maxBucket = Mathf.Max(values.BucketCounts.Max(), 1f);
             
             // Update cute little bars
             images.EachWithIndex((image, i) => UpdateHistogramBarTweened(image, i, maxBucket,
@@ -65,7 +65,7 @@ namespace GameCore.Phases
             
             // Update labels to show the min/max
             labels.EachWithIndex((t, i) => t.text =
-                Mathf.RoundToInt(Mathf.Lerp((float)values.Min, (float)values.Max, i / (labels.Length - 1f))).ToString());
+                Mathf.RoundToInt(Mathf.Lerp(values.Min, values.Max, i / (labels.Length - 1f))).ToString());
         }
 
         private void UpdateHistogramBarTweened(Image image, int i, float maxBucket, bool currentBucket,
