@@ -600,11 +600,10 @@ namespace GameCore.Phases {
 			// The target tile is the world cursor rounded to whole tiles. The direction passed in
 			// is only a placeholder for the path search.
 			var mouseCookPosition = new PathNode(Mathf.RoundToInt(View.transform.position.x), Mathf.RoundToInt(View.transform.position.z), BotDirection.Up);
-			var result = PathFinder.FindPathSingle(programmable.CookObject.CookDef.CookEntityType,
+			return PathFinder.FindPathSingle(programmable.CookObject.CookDef.CookEntityType,
 				cookObject.Entity.GetEndNode(), mouseCookPosition, CookObjects.ObstaclesAsPathNodes(),
 				new PathNode(Settings.PlayAreaEdgeLeft, Settings.PlayAreaEdgeTop, BotDirection.Up),
 				new PathNode(Settings.PlayAreaEdgeRight, Settings.PlayAreaEdgeBottom, BotDirection.Up));
-			return result;
 		}
 
 		private bool MouseOverTimeline() {
@@ -1389,8 +1388,7 @@ namespace GameCore.Phases {
 			// Fixed objects come from level data and are skipped, so the file holds only the
 			// player's own placements. Inactive objects are still written.
 			CookObjects.AllIncludingInactive(x => !x.IsFixed).Each(x => WriteItem(sb, x));
-			var fileData = sb.ToString();
-			return fileData;
+			return sb.ToString();
 		}
 
 		private static void WriteItem(StringBuilder sb, CookObject cookObject) {

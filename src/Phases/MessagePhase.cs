@@ -101,8 +101,7 @@ namespace GameCore.Phases
       // missing from the progression gives index 0 and "Number000".
       var levelIndex = Settings.Progression.Levels.IndexOf(level)+1;
       var keyInProperty = $"Text/Number/Number{levelIndex:D3}";
-      var result = Loc(keyInProperty);
-      return result;
+      return Loc(keyInProperty);
     }
 
     /// <summary>

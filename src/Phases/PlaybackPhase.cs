@@ -72,8 +72,7 @@ namespace GameCore.Phases
         if (levelNumber < 6)
           return currentName;
         var frontPart = (levelNumber - 1).ToString("00");
-        var result = frontPart + currentName.Substring(2);
-        return result;
+        return frontPart + currentName.Substring(2);
       }
 
       return currentName;
