@@ -36,9 +36,9 @@ namespace GameCore.Commands
         {
             base.Exit(cookObject, forward);
             if (forward)
-                Forward2(cookObject);
+                ApplyForward(cookObject);
             else
-                Backward2();
+                ApplyBackward();
         }
 
         public override GameObject GetTimelineIconPrefab(Settings settings)
@@ -69,7 +69,7 @@ namespace GameCore.Commands
         /// The first run builds the new ingredients. Later runs (redo) only swap the two stored
         /// ingredients between the graveyard and play.
         /// </summary>
-        public void Forward2(CookObject cookObject)
+        public void ApplyForward(CookObject cookObject)
         {
             if (oldLastIngredient == null)
             {
@@ -191,7 +191,7 @@ namespace GameCore.Commands
         /// <summary>
         /// Swaps the new stack out and the original stack back in; nothing when no recipe was made.
         /// </summary>
-        public void Backward2()
+        public void ApplyBackward()
         {
             newLastIngredient?.ToGraveyard();
             oldLastIngredient?.FromGraveyard();
