@@ -173,17 +173,17 @@ public class CookObjectView : MonoBehaviour, ICookObjectView
             {
                 // The bar index is the last character of its name, taken as a digit, so
                 // "CyclesLeftBar3" gives 3; names must end in a single digit.
-                int charAt = x.gameObject.name.ToCharArray().Last() - 48;
+                int barIndex = x.gameObject.name.ToCharArray().Last() - 48;
                 // Only the bar for the cycle now in progress shrinks, by the fraction of the
                 // current command index; e.g. BBCmdIndex 4.25 leaves the bar at 45 * 0.75 = 33.75
                 // high.
-                float currentLag = charAt == Model.CyclesUntilReady && Model.CyclesDoneThisTurn != 0
+                float currentLag = barIndex == Model.CyclesUntilReady && Model.CyclesDoneThisTurn != 0
                     ? Blackboard.BBCmdIndex % 1f
                     : 0f;
                 x.rectTransform.sizeDelta = x.rectTransform.sizeDelta.WithY(45 * (1 - currentLag));
                 // A bar stays visible while its index is at most the cycles still to run, so 2
                 // cycles left shows bars 0 to 2.
-                x.gameObject.SetActive(Model.CyclesUntilReady >= charAt);
+                x.gameObject.SetActive(Model.CyclesUntilReady >= barIndex);
             });
 
             if (Model.CookDef.MaxFreshness > 0)
