@@ -57,9 +57,9 @@ namespace GameCore.Commands {
 
       if (cookCommand is CookMoveCommand) return 'M';
       if (cookCommand is CookRotateCommand) {
-        CookRotateCommand s = cookCommand as CookRotateCommand;
-        if (s.WithLerp) return s.Left ? 'L' : 'R';
-        return s.Left ? 'l' : 'r';
+        CookRotateCommand rotateCommand = cookCommand as CookRotateCommand;
+        if (rotateCommand.WithLerp) return rotateCommand.Left ? 'L' : 'R';
+        return rotateCommand.Left ? 'l' : 'r';
       }
 
       if (cookCommand is RegularBotGenericCommand) return 'G';
