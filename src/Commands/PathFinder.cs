@@ -162,11 +162,11 @@ namespace GameCore.Commands
                         : withoutVisited;
                     if (excludingObstacles.Contains(end))
                         return excludingObstacles.Find(x => x.Equals(end));
-                    foreach (var eo in excludingObstacles)
-                        if (eo.GridDistanceTo(end) < previousDistance)
+                    foreach (var neighbour in excludingObstacles)
+                        if (neighbour.GridDistanceTo(end) < previousDistance)
                         {
-                            previousDistance = eo.GridDistanceTo(end);
-                            previousNode = eo;
+                            previousDistance = neighbour.GridDistanceTo(end);
+                            previousNode = neighbour;
                         }
 
                     layers[currentLayer].AddRange(excludingObstacles);
