@@ -122,7 +122,7 @@ namespace GameCore.Commands
             List<PathNode> obstacles, PathNode topLeft, PathNode bottomRight)
         {
             // Obstacles block every entity type except drones.
-            var isBot = botType != CookEntityType.Drone;
+            var avoidsObstacles = botType != CookEntityType.Drone;
             var allNodes = new List<PathNode>();
             // X runs from left to right and y from bottom to top, so topLeft.y must be no less
             // than bottomRight.y.
@@ -157,7 +157,7 @@ namespace GameCore.Commands
                     // Intersect keeps only nodes not yet visited. It yields elements of the first
                     // list, which keep their parent and command.
                     var withoutVisited = validNeighbours.Intersect(allNodes).ToList();
-                    var excludingObstacles = isBot
+                    var excludingObstacles = avoidsObstacles
                         ? withoutVisited.Where(x => !obstacles.Any(y => y.x == x.x && y.y == x.y)).ToList()
                         : withoutVisited;
                     if (excludingObstacles.Contains(end))
