@@ -61,10 +61,10 @@ namespace GameCore.Commands
                 {
                     // Items that are not found come back as null and are skipped; they still count
                     // toward the entries removed.
-                    var objs = previousDetails.Where(x => x.TurnCounter == turnCounter - 1).Select(FindCookObject);
-                    objs.Each(x => x?.IncrementCyclesDoneThisTurn(false));
-                    objs.Each(x => x?.DecrementCyclesUntilReady(false));
-                    previousDetails.RemoveRange(indexOfLast, objs.Count());
+                    var foundObjects = previousDetails.Where(x => x.TurnCounter == turnCounter - 1).Select(FindCookObject);
+                    foundObjects.Each(x => x?.IncrementCyclesDoneThisTurn(false));
+                    foundObjects.Each(x => x?.DecrementCyclesUntilReady(false));
+                    previousDetails.RemoveRange(indexOfLast, foundObjects.Count());
                 }
             }
             // The turn counter tags the entries, so it must move in step with every Enter.
