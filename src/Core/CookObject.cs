@@ -403,12 +403,12 @@ namespace GameCore.Core
                 return 0;
 
             var ingredientStackSize = 0;
-            var o = this;
+            var current = this;
             do
             {
                 ingredientStackSize++;
-                o = o.Parent;
-            } while (o != null && o.Parent != null && o.CookDef.CanBePickedUp);
+                current = current.Parent;
+            } while (current != null && current.Parent != null && current.CookDef.CanBePickedUp);
 
             return ingredientStackSize;
         }
