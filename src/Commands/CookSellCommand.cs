@@ -43,9 +43,9 @@ namespace GameCore.Commands
             if (cookObject.Child == null || cookObject.Child.CyclesUntilReady > 0)
                 return false;
 
-            var child = cookObject.Child.CookDef;
+            var childDef = cookObject.Child.CookDef;
 
-            return cookDef == child;
+            return cookDef == childDef;
         }
 
         /// <summary>
