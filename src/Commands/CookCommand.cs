@@ -86,8 +86,7 @@ namespace GameCore.Commands {
           ? Settings.Instance.DroneChargePerCycle
           : -1;
 
-      int batteryLevel = cookObject.BatteryLevel + (delta * (forward ? 1 : -1));
-      cookObject.BatteryLevel = batteryLevel;
+      cookObject.BatteryLevel = cookObject.BatteryLevel + (delta * (forward ? 1 : -1));
     }
 
     public virtual void AdjustTimelineItem(GameObject icon) { }

@@ -238,8 +238,7 @@ namespace GameCore.Commands {
     }
 
     public float IndexFor(float cmdIndex) {
-      int loopStart = LoopStart;
-      float shiftedIndex = ShiftIndex(cmdIndex, loopStart, InternalCommands.Count);
+      float shiftedIndex = ShiftIndex(cmdIndex, LoopStart, InternalCommands.Count);
       // Reaching exactly the end reports Count instead of wrapping to the loop start, so a
       // position at the very end stays at the end.
       if (cmdIndex == InternalCommands.Count) shiftedIndex = InternalCommands.Count;

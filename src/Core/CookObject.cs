@@ -238,8 +238,7 @@ namespace GameCore.Core
                 {
                     var diff = child.position - position;
                     var inverseRot = Quaternion.Inverse(internalRotation);
-                    var newRotation = value;
-                    var updatedRelativeDiff = newRotation * (inverseRot * diff);
+                    var updatedRelativeDiff = value * (inverseRot * diff);
                     child.position = position + updatedRelativeDiff;
                 }
 

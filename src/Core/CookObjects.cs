@@ -177,8 +177,7 @@ namespace GameCore.Core
 
         public static bool ObstacleExistsInFrontOf(TilePosition tilePosition, BotDirection direction)
         {
-            var existsInFrontOf = (ObstacleInFrontOf(tilePosition, direction) != null);
-            return existsInFrontOf;
+            return ObstacleInFrontOf(tilePosition, direction) != null;
         }
 
         public static CookObject ObstacleInFrontOf(CookObject cookObject)

@@ -18,11 +18,8 @@ namespace GameCore.Core
             Settings.Instance.Recipes.Where(x => GameStateBlackboard.Level.Requirements.Any(y => y.Requirement == x.Result) || GameStateBlackboard.Level.CustomProducers.Contains(x.Result));
 
         public static IEnumerable<CookDef> AllRawIngredients() {
-            var recipes = RequiredRecipes;
-             
             // Raw ingredients are not de-duplicated; an ingredient used twice appears twice.
-            var ingredients = recipes.SelectMany((x) => x.Ingredients.SelectMany(y => y.RawIngredients()));
-            return ingredients;
+            return RequiredRecipes.SelectMany((x) => x.Ingredients.SelectMany(y => y.RawIngredients()));
         }
 
         public static IEnumerable<CookDef> AllStations()
