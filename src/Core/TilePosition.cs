@@ -141,10 +141,10 @@ namespace GameCore.Core
             public Vector3 ConstrainToPlayArea(float v3y = 0)
             {
                 return new Vector3(
-                    (float) Mathf.Clamp((int) Mathf.Round(x), Settings.Instance.PlayAreaEdgeLeft,
+                    Mathf.Clamp((int) Mathf.Round(x), Settings.Instance.PlayAreaEdgeLeft,
                         Settings.Instance.PlayAreaEdgeRight),
                     v3y,
-                    (float) Mathf.Clamp((int) Mathf.Round(y), Settings.Instance.PlayAreaEdgeBottom,
+                    Mathf.Clamp((int) Mathf.Round(y), Settings.Instance.PlayAreaEdgeBottom,
                         Settings.Instance.PlayAreaEdgeTop));
             }        
     }
