@@ -46,10 +46,9 @@ namespace CookGame.Scripts.Misc
 namespace CookGame.Scripts.Misc.Extensions
 {
     /// <summary>
-    /// Short action ids of the timeline; the callers name it in lower case.
+    /// Short action ids of the timeline.
     /// </summary>
-#pragma warning disable CS8981
-    public static class t
+    public static class TimelineActions
     {
         public const int LMB = 40, RMB = 41, Shift = 86, MouseWheel = 87;
     }

@@ -113,7 +113,7 @@ namespace GameCore.UI
 
 			// A drag ends on the first frame the right button is up, even if the pointer has left
 			// the timeline.
-			if (dragging && !input.GetButton(t.RMB))
+			if (dragging && !input.GetButton(TimelineActions.RMB))
 			{
 				dragging = false;
 			}
@@ -125,7 +125,7 @@ namespace GameCore.UI
 			var viewPortWidth = 1920;
 
 			var holderWidth = timelineHolder.sizeDelta.x;
-			if (MouseOverView() && input.GetButtonDown(t.RMB))
+			if (MouseOverView() && input.GetButtonDown(TimelineActions.RMB))
 			{
 				dragging = true;
 				dragYStart = Input.mousePosition.y;
@@ -137,10 +137,10 @@ namespace GameCore.UI
 				scrollXStart = scrollRect.horizontalNormalizedPosition;
 			}
 
-			var scroll = input.GetAxis(t.MouseWheel);
+			var scroll = input.GetAxis(TimelineActions.MouseWheel);
 			if (MouseOverView() && scroll != 0)
 			{
-				if (input.GetButton(t.Shift))
+				if (input.GetButton(TimelineActions.Shift))
 					ScrollHorizontallyWithWheel(scroll);
 				else
 					ScrollVerticallyWithWheel(scroll);
@@ -171,7 +171,7 @@ namespace GameCore.UI
 
 			// A click outside the timeline may have changed the selection, so its row is snapped
 			// into view.
-			if (!MouseOverView() && (input.GetButtonDown(t.LMB) || input.GetButtonDown(RewiredAction.Select)))
+			if (!MouseOverView() && (input.GetButtonDown(TimelineActions.LMB) || input.GetButtonDown(RewiredAction.Select)))
 			{
 				EnsureBotVisible();
 			}

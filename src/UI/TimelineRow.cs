@@ -169,15 +169,15 @@ namespace GameCore.UI
 			RefreshPosition();
 			RefreshLabel();
 
-			if (rightClickDown != input.GetButton(t.RMB))
+			if (rightClickDown != input.GetButton(TimelineActions.RMB))
 			{
-				rightClickDown = input.GetButton(t.RMB);
+				rightClickDown = input.GetButton(TimelineActions.RMB);
 				UpdateShouldShowGhostCaret();
 			}
 
-			if (shiftDown != input.GetButton(t.Shift))
+			if (shiftDown != input.GetButton(TimelineActions.Shift))
 			{
-				shiftDown = input.GetButton(t.Shift);
+				shiftDown = input.GetButton(TimelineActions.Shift);
 				UpdateShouldShowGhostCaret();
 			}
 
@@ -217,7 +217,7 @@ namespace GameCore.UI
 					var anchorY = caretRt.anchoredPosition.y;
 					ghostCaretRt.anchoredPosition = new Vector2(Settings.TimelineMouseXOffset + clampedInstructionIndex * Settings.TimelineItemSize.x, anchorY);
 
-					if (input.GetButtonDown(t.LMB)) this.Publish(new BotTimelineClickEvent(Bot.CookObject, instructionIndex));
+					if (input.GetButtonDown(TimelineActions.LMB)) this.Publish(new BotTimelineClickEvent(Bot.CookObject, instructionIndex));
 
 					return;
 				}
@@ -280,7 +280,7 @@ namespace GameCore.UI
 			var color = TimelineColor(duringPlayback, editingCode, isSelected, false);
 			//Make the caret, which is yellow, not really change when selected
 			caret.color = Color.Lerp(color, Color.white, 0.95f);
-			caret.gameObject.SetActive(!input.GetButton(t.RMB));
+			caret.gameObject.SetActive(!input.GetButton(TimelineActions.RMB));
 
 			loopStart.color = color;
 			if (lastLoopStart != Bot.LoopStart)
