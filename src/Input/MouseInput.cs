@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CookGame.Scripts.Misc;
 using UnityEngine;
 
 namespace GameCore.Input
@@ -8,7 +9,7 @@ namespace GameCore.Input
         /// <summary>
         /// Reads the Rewired mouse axis actions 38 and 39; any nonzero movement this frame counts.
         /// </summary>
-        public static bool MouseMovedThisFrame => GameInput.Instance.GetAxis2D(38, 39).magnitude > 0f;
+        public static bool MouseMovedThisFrame => GameInput.Instance.GetAxis2D(RewiredAction.MousePositionX, RewiredAction.MousePositionY).magnitude > 0f;
         /// <summary>
         /// Maps a clickable view to the Rewired action it fires, so a click on it counts as that
         /// button.

@@ -303,13 +303,13 @@ namespace GameCore.Input
                 new FunctionStep(CursorOnTopOfBot, 11, reversible: true).FloorIndicatorAt(-1, -2),
                 new FunctionStep(LayoutMenuVisible, $"{GameModel.LocTut(12)} <sprite=13 tint>", $"{GameModel.LocTut(12)} <sprite=10 tint>", reversible: true),
                 new FunctionStep(() => isCoding, 13, reversible: true),
-                new FunctionStep(BotAt(-2, -2), 14, 15).WithAllowedInputs(27, 28, 30, 29, 40).FloorIndicatorAt(-2, -2),
-                new FunctionStep(LastInstructionWasGeneric(), 16, 17).WithAllowedInputs(40, 27).FloorIndicatorAt(-3, -2),
-                new FunctionStep(BotAt(1, -2), 14, 18).WithAllowedInputs(40, 28).FloorIndicatorAt(1, -2),
-                new FunctionStep(LastInstructionWasGeneric(), 19, 20).WithAllowedInputs(40, 28).FloorIndicatorAt(2, -2),
-                new FunctionStep(BotAt(-1, -2), 21).WithAllowedInputs(40, 27).FloorIndicatorAt(-1, -2),
-                new FunctionStep(() => isPlayback || isPlaybackPaused, 22).Before(ShowPlayBar).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9),
-                AtLevel(2, 23).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9)
+                new FunctionStep(BotAt(-2, -2), 14, 15).WithAllowedInputs(RewiredAction.Left, RewiredAction.Right, RewiredAction.Up, RewiredAction.Down, RewiredAction.MouseLeftButton).FloorIndicatorAt(-2, -2),
+                new FunctionStep(LastInstructionWasGeneric(), 16, 17).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Left).FloorIndicatorAt(-3, -2),
+                new FunctionStep(BotAt(1, -2), 14, 18).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Right).FloorIndicatorAt(1, -2),
+                new FunctionStep(LastInstructionWasGeneric(), 19, 20).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Right).FloorIndicatorAt(2, -2),
+                new FunctionStep(BotAt(-1, -2), 21).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Left).FloorIndicatorAt(-1, -2),
+                new FunctionStep(() => isPlayback || isPlaybackPaused, 22).Before(ShowPlayBar).WithAllowedInputs(RewiredAction.Playback, RewiredAction.Cancel, RewiredAction.StepLeft, RewiredAction.StepRight),
+                AtLevel(2, 23).WithAllowedInputs(RewiredAction.Playback, RewiredAction.Cancel, RewiredAction.StepLeft, RewiredAction.StepRight)
 
             ).OnSectionFinish(HideAllUI));
         }
@@ -322,16 +322,16 @@ namespace GameCore.Input
                 Func(() => isLayoutFree).After(ShowAllUI, HideUI<DisplayControls>, HideUI<UndoManager>, HideUI<DisplayStats>, HideUI<DisplayRecipes>, TimelineClickingForbidden, NormalPlaybackSpeed, AllowLayoutMenuOnSecondBot, OnlyAllowCommands(" M M G L G G L M M GgRgR")),
                 ReversibleFunc(CursorOnTopOfBot2, 24).FloorIndicatorAt(3, -3),
                 Func(() => isCoding, 25),
-                Func(Bot2At(1, -3), 26).WithAllowedInputs(40, 27).FloorIndicatorAt(1, -3),
-                Func(LastInstructionWasGeneric(), 27).WithAllowedInputs(40, 27).FloorIndicatorAt(0, -3),
-                Func(LastInstructionWasRotate(), 28).WithAllowedInputs(40, 29).FloorIndicatorAt(1, -4),
-                Func(LastInstructionWasGeneric(), 29).WithAllowedInputs(40, 29).FloorIndicatorAt(1, -4),
-                Func(LastInstructionWasGeneric(2), 30).WithAllowedInputs(40, 29).FloorIndicatorAt(1, -4),
-                Func(Bot2At(3, -3), 31).WithAllowedInputs(40, 28).FloorIndicatorAt(3, -3),
-                Func(LastInstructionWasGeneric(), 32).WithAllowedInputs(40, 28).FloorIndicatorAt(4, -3),
-                Func(LastInstructionWasGenerated(2), 33).WithAllowedInputs(20).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_MoveButtons), ShowTooltip<DisplayControls>(266, -121, 34)),
-                new FunctionStep(() => isPlayback || isPlaybackPaused, 35, reversible: true).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9),
-                AtLevel(3, 36).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9)
+                Func(Bot2At(1, -3), 26).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Left).FloorIndicatorAt(1, -3),
+                Func(LastInstructionWasGeneric(), 27).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Left).FloorIndicatorAt(0, -3),
+                Func(LastInstructionWasRotate(), 28).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Down).FloorIndicatorAt(1, -4),
+                Func(LastInstructionWasGeneric(), 29).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Down).FloorIndicatorAt(1, -4),
+                Func(LastInstructionWasGeneric(2), 30).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Down).FloorIndicatorAt(1, -4),
+                Func(Bot2At(3, -3), 31).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Right).FloorIndicatorAt(3, -3),
+                Func(LastInstructionWasGeneric(), 32).WithAllowedInputs(RewiredAction.MouseLeftButton, RewiredAction.Right).FloorIndicatorAt(4, -3),
+                Func(LastInstructionWasGenerated(2), 33).WithAllowedInputs(RewiredAction.AutoFinish).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_MoveButtons), ShowTooltip<DisplayControls>(266, -121, 34)),
+                new FunctionStep(() => isPlayback || isPlaybackPaused, 35, reversible: true).WithAllowedInputs(RewiredAction.Playback, RewiredAction.Cancel, RewiredAction.StepLeft, RewiredAction.StepRight),
+                AtLevel(3, 36).WithAllowedInputs(RewiredAction.Playback, RewiredAction.Cancel, RewiredAction.StepLeft, RewiredAction.StepRight)
 
             ).OnSectionFinish(HideAllUI));
         }
@@ -348,19 +348,19 @@ namespace GameCore.Input
                 Func(() => isLevelMessage),
             
                 Func(() => isLayoutFree).After(ShowAllUI, HideUI<UndoManager>, HideUI<DisplayStats>, TimelineClickingAllowed, HideUI<DisplayRecipes>, ShowPlayBar, OnlyAllowCommands(""), NormalPlaybackSpeed, AllowLayoutMenuOnBots),
-                Func(() => isPlayback || isPlaybackPaused, 37).WithAllowedInputs(6).After(HideUI<DisplayControls>),
+                Func(() => isPlayback || isPlaybackPaused, 37).WithAllowedInputs(RewiredAction.Playback).After(HideUI<DisplayControls>),
                 Func(() => Blackboard.BBCmdIndexInt > 23, 38).NoInputs().After(ShowUI<DisplayControls>),
                 Func(() => isLayoutFree, 39).WithAllowedInputs(RewiredAction.Cancel).After(HideUI<DisplayControls>),
-                ReversibleFunc(() => ProgrammedBotIndexIs(0), 40).FloorIndicatorAt(-2, -1).WithBlockedInputs(6),
-                ReversibleFunc(() => Blackboard.BBCmdIndexInt == 5, 41).WithAllowedInputs(9).WithBlockedInputs(21, 22).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_CodeLeftRight), ShowTooltip<DisplayControls>(100, 100, 42)).After(ShowUI<DisplayRecipes>, ShowTooltip<DisplayRecipes>(1806, -204, 43)),
-                Func(() => Blackboard.BBCmdIndexInt == 6, 44).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_MoveButtons_CodeLeftRight), OnlyAllowCommands(" W")).WithAllowedInputs(11, 40).After(HideTooltip<DisplayRecipes>()),
-                Func(() => isPlayback || isPlaybackPaused, 45).Before(ShowUI<DisplayControls>).WithAllowedInputs(6),
+                ReversibleFunc(() => ProgrammedBotIndexIs(0), 40).FloorIndicatorAt(-2, -1).WithBlockedInputs(RewiredAction.Playback),
+                ReversibleFunc(() => Blackboard.BBCmdIndexInt == 5, 41).WithAllowedInputs(RewiredAction.CodeCursorRight).WithBlockedInputs(RewiredAction.DeleteNext, RewiredAction.DeletePrevious).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_CodeLeftRight), ShowTooltip<DisplayControls>(100, 100, 42)).After(ShowUI<DisplayRecipes>, ShowTooltip<DisplayRecipes>(1806, -204, 43)),
+                Func(() => Blackboard.BBCmdIndexInt == 6, 44).Before(forward => ShowControls(DisplayControlsShowMode.PlayBar_MoveButtons_CodeLeftRight), OnlyAllowCommands(" W")).WithAllowedInputs(RewiredAction.Wait, RewiredAction.MouseLeftButton).After(HideTooltip<DisplayRecipes>()),
+                Func(() => isPlayback || isPlaybackPaused, 45).Before(ShowUI<DisplayControls>).WithAllowedInputs(RewiredAction.Playback),
                 Func(() => Blackboard.BBCmdIndexInt > 23, 46).NoInputs(),
                 Func(() => isLayoutFree, 47).WithAllowedInputs(RewiredAction.Cancel),
-                new FunctionStep(() => ProgrammedBotIndexIs(1) && Blackboard.BBCmdIndexInt == 5, 48, 49).WithBlockedInputs(21, 22).After(ShowTooltip<DisplayRecipes>(1806,-204, 50)),
-                Func(InstructionsAreGeneric(4, 5, 6, 7), 51).Before(OnlyAllowCommands(" G G")).WithAllowedInputs(28, 40).WithBlockedInputs(21, 22).After(HideTooltip<DisplayRecipes>()),
-                ReversibleFunc(() => isPlayback || isPlaybackPaused, 52).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9),
-                AtLevel(4, 53).WithAllowedInputs(6, RewiredAction.Cancel, 8, 9)
+                new FunctionStep(() => ProgrammedBotIndexIs(1) && Blackboard.BBCmdIndexInt == 5, 48, 49).WithBlockedInputs(RewiredAction.DeleteNext, RewiredAction.DeletePrevious).After(ShowTooltip<DisplayRecipes>(1806,-204, 50)),
+                Func(InstructionsAreGeneric(4, 5, 6, 7), 51).Before(OnlyAllowCommands(" G G")).WithAllowedInputs(RewiredAction.Right, RewiredAction.MouseLeftButton).WithBlockedInputs(RewiredAction.DeleteNext, RewiredAction.DeletePrevious).After(HideTooltip<DisplayRecipes>()),
+                ReversibleFunc(() => isPlayback || isPlaybackPaused, 52).WithAllowedInputs(RewiredAction.Playback, RewiredAction.Cancel, RewiredAction.StepLeft, RewiredAction.StepRight),
+                AtLevel(4, 53).WithAllowedInputs(RewiredAction.Playback, RewiredAction.Cancel, RewiredAction.StepLeft, RewiredAction.StepRight)
             ).OnSectionFinish(HideAllUI));
         }
         
@@ -371,13 +371,13 @@ namespace GameCore.Input
                 Func(() => isLevelMessage),
         
                 Func(() => isLayoutFree).After(ShowAllUI, HideUI<UndoManager>, HideUI<DisplayStats>, TimelineClickingAllowed, forward => ShowControls(DisplayControlsShowMode.All), NormalPlaybackSpeed, AllowLayoutMenu, OnlyAllowCommands(null)),
-                new FunctionStep(CursorAt(-2, -2), 54, true).WithAllowedInputs(28, 27, 30, 29).FloorIndicatorAt(-2, -2),
+                new FunctionStep(CursorAt(-2, -2), 54, true).WithAllowedInputs(RewiredAction.Right, RewiredAction.Left, RewiredAction.Up, RewiredAction.Down).FloorIndicatorAt(-2, -2),
                 new FunctionStep(LayoutMenuVisible, 55, true).FloorIndicatorAt(-2, -2),
                 new FunctionStep(CookDefAtPos(-2, -2, "Shrimp"), 56, true).FloorIndicatorAt(-2, -2),
                 new FunctionStep(CookDefAtPos(0, -3, "StationCut"), 57, true).FloorIndicatorAt(0, -3),
                 new FunctionStep(CookDefAtPos(2, -2, "Shrimp_peeled"), 58, true).FloorIndicatorAt(2, -2),
                 new FunctionStep(CookDefAtPos(0, -2, "BotRegular"), 59, true).FloorIndicatorAt(0, -2),
-                new FunctionStep(LayoutMenuVisible, 60, true).FloorIndicatorAt(0, -2).WithBlockedInputs(6).Before(OnlyAllowCommands("  ")),
+                new FunctionStep(LayoutMenuVisible, 60, true).FloorIndicatorAt(0, -2).WithBlockedInputs(RewiredAction.Playback).Before(OnlyAllowCommands("  ")),
                 new FunctionStep(DirectionAtPos(0, -2, BotDirection.Left), 61, true).After(OnlyAllowCommands(null)),
                 Func(() => CursorOnTopOfBot() && isCoding, 62).FloorIndicatorAt(0, -2).After(ShowTooltip<DisplayRecipes>(1806, -145, 63)),
                 AtLevel(5, 64)
@@ -581,7 +581,7 @@ namespace GameCore.Input
             // bypass the tutorial filter entirely, so menus work outside the tutorial levels. A
             // rejected action makes the layout phase shake red as feedback and returns false, so
             // it is filtered rather than merely flagged.
-            if (actionId == 52 || GameStateBlackboard.Level == null || GameStateBlackboard.LevelIndex < 0 || GameStateBlackboard.SaveIndex < 0) return true;
+            if (actionId == Actions.Menu || GameStateBlackboard.Level == null || GameStateBlackboard.LevelIndex < 0 || GameStateBlackboard.SaveIndex < 0) return true;
             // A null list means no restriction: a null AllowedInputs permits everything and a null
             // BlockedInputs blocks nothing. Both are checked, so an action in both lists is
             // rejected.
