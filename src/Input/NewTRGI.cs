@@ -278,12 +278,12 @@ namespace GameCore.Input
             ).OnSectionFinish(HideAllUI, HideTooltip<DisplayRecipes>(), HideTooltip<TimelineManager>(), HideTooltip<DisplayControls>()));
         }
 
-        private void SlowPlaybackSpeed(bool obj)
+        private void SlowPlaybackSpeed(bool forward)
         {
             Blackboard.SlowPlaybackSpeed = true;
         }
         
-        private void NormalPlaybackSpeed(bool obj)
+        private void NormalPlaybackSpeed(bool forward)
         {
             Blackboard.SlowPlaybackSpeed = false;
         }
