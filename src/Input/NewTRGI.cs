@@ -146,14 +146,13 @@ namespace GameCore.Input
     
         private void ShowAllUI(bool forward)
         {
-            var val = forward;
-            GameMain.Find<DisplayControls>().ShowView(val);
-            GameMain.Find<DisplayRecipes>().ShowView(val);
-            GameMain.Find<DisplayGoals>().ShowView(val);
-            GameMain.Find<DisplayStats>().ShowView(val);
-            GameMain.Find<UndoManager>().ShowView(val);
-            GameMain.Find<TimelineManager>().ShowView(val);
-            GameMain.Find<TutorialObjectives>().ShowView(val);
+            GameMain.Find<DisplayControls>().ShowView(forward);
+            GameMain.Find<DisplayRecipes>().ShowView(forward);
+            GameMain.Find<DisplayGoals>().ShowView(forward);
+            GameMain.Find<DisplayStats>().ShowView(forward);
+            GameMain.Find<UndoManager>().ShowView(forward);
+            GameMain.Find<TimelineManager>().ShowView(forward);
+            GameMain.Find<TutorialObjectives>().ShowView(forward);
         }
 
 
