@@ -12,8 +12,8 @@ namespace GameCore.Menu
 		/// </summary>
 		public bool IsEmpty()
 		{
-			var isEmpty = Children.Any(x => x.Active && x.Children.Any(y => y.Active));
-			return !isEmpty;
+			var hasActiveItem = Children.Any(x => x.Active && x.Children.Any(y => y.Active));
+			return !hasActiveItem;
 		}
 
 		public LayoutMenu() : base()
