@@ -41,8 +41,8 @@ namespace GameCore.Input
                 var delta = screenPoint - cursor.Position;
                 // The angle between the target direction and the movement, in degrees; its cosine
                 // times the length gives the projection.
-                var projectedMagnitude = Vector2.Angle(delta, mouseMovement);
-                var allowedComponent = Mathf.Cos(Mathf.Deg2Rad * projectedMagnitude) * mouseMovement.magnitude;
+                var angle = Vector2.Angle(delta, mouseMovement);
+                var allowedComponent = Mathf.Cos(Mathf.Deg2Rad * angle) * mouseMovement.magnitude;
                 Debug.LogError($"allowed:{allowedComponent}");
             }
 
