@@ -166,9 +166,9 @@ namespace GameCore.Input
         /// centre, scaled by canvas height over screen height. For example, on a 1080-pixel screen
         /// with a 540-unit canvas, every pixel is half a unit.
         /// </summary>
-        public static Vector2 ScreenPosFromWorld(float x, float z, Camera camera1)
+        public static Vector2 ScreenPosFromWorld(float x, float z, Camera camera)
         {
-            var screenPoint = camera1.WorldToScreenPoint(new Vector3(x, 0f, z));
+            var screenPoint = camera.WorldToScreenPoint(new Vector3(x, 0f, z));
             // Integer division, so odd screen sizes shift the centre by half a pixel.
             screenPoint -= new Vector3(Screen.width / 2, Screen.height / 2, 0f);
             screenPoint *= OverheadUI.CanvasUISize.y / Screen.height;
