@@ -16,10 +16,10 @@ namespace GameCore
         {
             base.Init();
             // The camera and texture are looked up through InvokeLater rather than during Init.
-            InvokeLater.Invoke(SaveRenderTextureToFile, 1);
+            InvokeLater.Invoke(FindCameraAndRenderTexture, 1);
         }
 
-        private static void SaveRenderTextureToFile()
+        private static void FindCameraAndRenderTexture()
         {
             camera = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault();
             renderTexture = Resources.Load<RenderTexture>("TempRenderTexture");
