@@ -71,9 +71,9 @@ namespace GameCore.Extensions
     /// <summary>
     /// Wires the view and the model to each other both ways.
     /// </summary>
-    private static CookObject CookObjectFrom(CookDef cookDef, GameObject result)
+    private static CookObject CookObjectFrom(CookDef cookDef, GameObject instance)
     {
-      var cookObjectView = result.AddComponent<CookObjectView>();
+      var cookObjectView = instance.AddComponent<CookObjectView>();
       var cookObject = new CookObject(cookDef, cookObjectView) { Name = cookDef.name };
       cookObjectView.SetCookObject(cookObject);
 
