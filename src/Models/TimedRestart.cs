@@ -93,7 +93,7 @@ namespace GameCore.Models
             // Any input other than the restart button cancels a pending countdown and restarts the
             // idle timer.
             if ((rewiredInput.GetAnyButton() || UnityEngine.Input.anyKeyDown)
-                && !rewiredInput.GetButton((int) RewiredActions.TimedRestartPressed))
+                && !rewiredInput.GetButton(RewiredActions.TimedRestartPressed))
             {
                 lastKeyPressed = Time.time;
                 ResetRestart();

@@ -168,7 +168,7 @@ namespace GameCore.Models.Audio
         /// </summary>
         private double GetNextDspTime(float bbCmdIndex, double dspStartTime)
         {
-            var nextBeat = (int) Mathf.CeilToInt(bbCmdIndex);
+            var nextBeat = Mathf.CeilToInt(bbCmdIndex);
             var nextBbStartDelta = nextBeat - Blackboard.DspStartIndex;
             var bpm = Settings.Instance.PlaybackSpeed.BpmValues[Blackboard.SafePlaybackBpmIndex];;
             var beatsPerSecond = bpm / 60.0;
