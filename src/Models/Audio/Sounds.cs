@@ -121,8 +121,7 @@ namespace GameCore.Models.Audio
             {
                 return null;
             }
-            var audioClip = Resources.Load<AudioClip>(path);
-            return audioClip;
+            return Resources.Load<AudioClip>(path);
         }
 
         private static AudioClip LegacyCynerioAudioClip(CynerioSfx cynerioSfx)
@@ -138,8 +137,7 @@ namespace GameCore.Models.Audio
                 return null;
             }
 
-            var clip = Settings.Instance.SoundSettings.NewSfx[clipIndex];
-            return clip;
+            return Settings.Instance.SoundSettings.NewSfx[clipIndex];
         }
         
         private void PlaySfx(AudioClip audioClip, float pitch, bool syncToDsp = false)
@@ -149,7 +147,6 @@ namespace GameCore.Models.Audio
             var audioSource = sfxAudioSources[sfxIndex ++ % 100];
             audioSource.clip = audioClip;
             audioSource.pitch = pitch;
-            var dspStartTime = Blackboard.DspStartTime;
             var nextDspTime =  GetNextDspTime(Blackboard.BBCmdIndex, Blackboard.DspStartTime);
             if (syncToDsp)
             {
@@ -170,7 +167,7 @@ namespace GameCore.Models.Audio
         {
             var nextBeat = Mathf.CeilToInt(bbCmdIndex);
             var nextBbStartDelta = nextBeat - Blackboard.DspStartIndex;
-            var bpm = Settings.Instance.PlaybackSpeed.BpmValues[Blackboard.SafePlaybackBpmIndex];;
+            var bpm = Settings.Instance.PlaybackSpeed.BpmValues[Blackboard.SafePlaybackBpmIndex];
             var beatsPerSecond = bpm / 60.0;
             var nextDspTime = dspStartTime + nextBbStartDelta / beatsPerSecond;
             Blackboard.DspStartTime = nextDspTime;
