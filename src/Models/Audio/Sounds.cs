@@ -225,12 +225,12 @@ namespace GameCore.Models.Audio
 
         public static Sounds Instance { get; private set; }
 
-        private void OnGameStateChanged(GameStateEvent obj)
+        private void OnGameStateChanged(GameStateEvent evt)
         {
             // Music is ducked whenever pentatonic effects may play and returns to full volume
             // otherwise.
-            playPentatonic = obj.State == GameStateEnum.LayoutCode || obj.State == GameStateEnum.PlaybackPlaying;
-            if (obj.State == GameStateEnum.PlaybackPlaying)
+            playPentatonic = evt.State == GameStateEnum.LayoutCode || evt.State == GameStateEnum.PlaybackPlaying;
+            if (evt.State == GameStateEnum.PlaybackPlaying)
             {
                 // Sets the beat clock origin used by GetNextDspTime when playback starts.
                 Blackboard.DspStartTime = AudioSettings.dspTime;
@@ -243,11 +243,11 @@ namespace GameCore.Models.Audio
 
         private AudioSource CreateAudioSource(string name)
         {
-            var testObject0 = new GameObject(name);
-            testObject0.transform.parent = View.transform;
-            var a0 = testObject0.AddComponent<AudioSource>();
-            a0.playOnAwake = false;
-            return a0;
+            var sourceObject = new GameObject(name);
+            sourceObject.transform.parent = View.transform;
+            var audioSource = sourceObject.AddComponent<AudioSource>();
+            audioSource.playOnAwake = false;
+            return audioSource;
         }
 
         private int PlayingNow()
