@@ -144,10 +144,10 @@ namespace GameCore.Models.Audio
 
         public void Play(CynerioSfx cynerioSfx)
         {
-            var easy = ToFmodEvent(cynerioSfx);
-            if (easy != null)
+            var fmodEvent = ToFmodEvent(cynerioSfx);
+            if (fmodEvent != null)
             {
-                RuntimeManager.PlayOneShot(easy);
+                RuntimeManager.PlayOneShot(fmodEvent);
             }
             else
             {
