@@ -57,12 +57,12 @@ namespace GameCore.Models.Audio
             }
         }
 
-        private void PlayOneShotWithLocalParameter(string fmodEvent, string param1, float val1)
+        private void PlayOneShotWithLocalParameter(string fmodEvent, string parameterName, float value)
         {
-            Debug.LogError($"POSWLP {fmodEvent}//{param1}//{val1}");
+            Debug.LogError($"POSWLP {fmodEvent}//{parameterName}//{value}");
             var instance = RuntimeManager.CreateInstance(fmodEvent);
             instance.set3DAttributes(RuntimeUtils.To3DAttributes(Vector3.zero));
-            instance.setParameterByName(param1, val1, false);
+            instance.setParameterByName(parameterName, value, false);
             instance.start();
             instance.release();
         }
