@@ -86,9 +86,8 @@ namespace GameCore.Models.Audio
         /// mod(-1, 5) is 4.
         /// </summary>
         private static int mod (int k, int n) { 
-            var remainder = (k % n);
-            k = remainder; 
-            return remainder < 0 ? k + n : k;
+            var remainder = k % n;
+            return remainder < 0 ? remainder + n : remainder;
         }
         
         private static int OffsetForSfx(CynerioSfx cynerioSfx)
@@ -132,15 +131,13 @@ namespace GameCore.Models.Audio
         /// </summary>
         public static float PitchFor(CynerioSfx cynerioSfx, int index)
         {
-            var result = 1f;
             var offsetIndex = index - OffsetForSfx(cynerioSfx); 
             // Length - 1 is the count of usable notes, because entry 0 serves only as the
             // reference.
             var modIndex = mod(offsetIndex, Scale.Length - 1);
             var octave = (offsetIndex - modIndex) / (Scale.Length - 1);
-            result *= UnityEngine.Mathf.Pow(2, octave)
+            return UnityEngine.Mathf.Pow(2, octave)
                     *  Scale[modIndex + 1] / Scale[0];
-            return result;
         }
     }
 }
