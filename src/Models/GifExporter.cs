@@ -199,9 +199,7 @@ namespace GameCore.Models
 
                 RenderTexture.active = firstRenderTexture;
 
-                RenderTexture rt = firstRenderTexture;
-                var texture2D = textureTmp;
-                texture2D.ReadPixels(new Rect((rt.width - textureTmp.width) / 2, (rt.height - textureTmp.height) / 2, textureTmp.width, textureTmp.height), 0, 0);
+                textureTmp.ReadPixels(new Rect((firstRenderTexture.width - textureTmp.width) / 2, (firstRenderTexture.height - textureTmp.height) / 2, textureTmp.width, textureTmp.height), 0, 0);
                 RenderTexture.active = null;
 
                 tempProGifEncoder.SetTransparencyColor(transparentColor, 0);

@@ -51,7 +51,6 @@ namespace GameCore.Models {
             }
 
             var newPixels = new Color32[numXYZ];
-            var floatResolution = resolution;
             for (var volumeNum = 0; volumeNum < numXYZ; volumeNum++)
             {
                 var blue = (volumeNum / (resolution * resolution)) % resolution;
