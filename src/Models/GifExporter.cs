@@ -219,15 +219,15 @@ namespace GameCore.Models
 
         private void DebugOutputColorMap(byte[] colorMap)
         {
-            var tempList = new System.Collections.Generic.List<Color32>();
+            var colors = new System.Collections.Generic.List<Color32>();
             var sb = new StringBuilder();
             for (var i = 0; i < colorMap.Length / 3; i++)
             {
-                tempList.Add(new Color32(colorMap[3 * i], colorMap[3 * i + 1], colorMap[3 * i + 2], 255));
+                colors.Add(new Color32(colorMap[3 * i], colorMap[3 * i + 1], colorMap[3 * i + 2], 255));
             }
             // Sorts by packing r, g and b into a single integer so the logged list is ordered by
             // red first, then green, then blue.
-            tempList.OrderBy(x => x.r * 1000000 + x.g * 1000 + x.b).Each(x =>  sb.Append($"\n({x.r},{x.g},{x.b})"));
+            colors.OrderBy(x => x.r * 1000000 + x.g * 1000 + x.b).Each(x =>  sb.Append($"\n({x.r},{x.g},{x.b})"));
             Debug.LogError($"All colors:\n {sb}");
         }
 
@@ -422,8 +422,8 @@ namespace GameCore.Models
             {
                 int x = index % 16;
                 int y = index / 16;
-                int temp = x * 16 + y;
-                sb.Append($"\n{index}: ({gifColorMap[index*3]},{gifColorMap[index*3+1]},{gifColorMap[index*3+2]}) - ({pixs[temp].r},{pixs[temp].g},{pixs[temp].b})");
+                int pixelIndex = x * 16 + y;
+                sb.Append($"\n{index}: ({gifColorMap[index*3]},{gifColorMap[index*3+1]},{gifColorMap[index*3+2]}) - ({pixs[pixelIndex].r},{pixs[pixelIndex].g},{pixs[pixelIndex].b})");
             }
         }
 

@@ -16,8 +16,8 @@ namespace GameCore.Models {
             int index = 0;
             for (; index < vectors.Length; index++)
             {
-                var f = vectors[index];
-                distance = Vector3.Distance(f, toFind);
+                var vector = vectors[index];
+                distance = Vector3.Distance(vector, toFind);
                 if (distance < shortestDistance)
                 {
                     shortestDistance = distance;
