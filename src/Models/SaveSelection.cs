@@ -108,14 +108,14 @@ namespace GameCore.Models
 
             // The current file is preferred when both exist, so the legacy timestamp is shown only
             // for unmigrated slots.
-            var fielName = SaveExists(i)
+            var fileName = SaveExists(i)
                 ? SaveFileDetails.SaveFileName(i)
                 : SaveFileDetails.SaveFileNameLegacy(i);
 
             // A fixed US culture keeps month names and AM/PM the same on every machine, for
             // example "05 Mar 2021\n03:07 PM".
             return File
-                .GetLastWriteTime(fielName)
+                .GetLastWriteTime(fileName)
                 .ToString("dd MMM yyyy\nhh:mm tt", CultureInfo.CreateSpecificCulture("en-US"));
         }
     }
