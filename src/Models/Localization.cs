@@ -30,8 +30,8 @@ namespace GameCore.Models {
         }
 
         public static string Process(string input) {
-            foreach (var e in replacements)
-                input = input.Replace(e.Key, e.Value);
+            foreach (var replacement in replacements)
+                input = input.Replace(replacement.Key, replacement.Value);
             return input;
         }
     }
