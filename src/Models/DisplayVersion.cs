@@ -32,7 +32,7 @@ namespace GameCore.Models
 
             // For example "1.2" and ".3" with 2021-03-05 give "v1.2.3  05-Mar-2021", with two
             // spaces.
-            var fullVersion = $"v{versionMajorMinor}{versionMicro}{"  "}{versionDate}";
+            var fullVersion = $"v{versionMajorMinor}{versionMicro}  {versionDate}";
 
             NNA.SessionStart(fullVersion);
 
