@@ -151,7 +151,7 @@ namespace GameCore.Models.ControlsUI
                         TooltipTitle = TooltipTitle("MainMenu", "Esc", ""),
                         TooltipText = Loc("UI/Tooltip/BackToMainMenu")
                     },
-                    RewiredActionId = 52,
+                    RewiredActionId = Actions.Menu,
                     PrimaryKey = "Esc",
                     InitiallyClickable = false,
                     ControllerImageName = "icon_xboxone_view",
@@ -172,7 +172,7 @@ namespace GameCore.Models.ControlsUI
             temp.Visuals.TooltipTitle = tooltipTitle;
             // The verb is lowercased so it can sit inside the sentence.
             temp.Visuals.TooltipText = Loc("UI/Tooltip/PerformsUndorRedo", undoOrRedo.ToLower());
-            temp.RewiredActionId = undo ? 36 : 37;
+            temp.RewiredActionId = undo ? RewiredAction.Undo : RewiredAction.Redo;
             temp.PrimaryKey = undo ? "^Z" : "^Y";
             temp.ControllerText = undo ? "LT" : "RT";
             
@@ -199,7 +199,7 @@ namespace GameCore.Models.ControlsUI
             // These action ids and the Z and V keys are shared with the step-back and step-forward
             // buttons, so one input moves the code cursor while laying out code and steps playback
             // while paused.
-            temp.RewiredActionId = left ? 8 : 9;
+            temp.RewiredActionId = left ? RewiredAction.CodeCursorLeft : RewiredAction.CodeCursorRight;
             temp.PrimaryKey = left ? "Z" : "V";
             // Uses the right stick; the move buttons use the left stick.
             temp.ControllerText = ControllerStick(false, left ? BotDirection.Left : BotDirection.Right);
@@ -228,7 +228,7 @@ namespace GameCore.Models.ControlsUI
             temp.Visuals.TooltipText = TooltipDesc("DeleteLeftOrRightDesc", leftOrRight);
             // Left uses 22 and right uses 21, the reverse of the pattern used for the cursor-move
             // ids.
-            temp.RewiredActionId = left ? 22 : 21;
+            temp.RewiredActionId = left ? RewiredAction.DeletePrevious : RewiredAction.DeleteNext;
             temp.PrimaryKey = left ? "Bksp" : "Del";
             temp.ControllerText = left ? "LB" : "RB";
             temp.InitiallyClickable = false;
@@ -237,22 +237,22 @@ namespace GameCore.Models.ControlsUI
 
         private DisplayControlsItem MoveRightButton()
         {
-            return MoveButton(-90, "Right", 28, "D", BotDirection.Right);
+            return MoveButton(-90, "Right", RewiredAction.Right, "D", BotDirection.Right);
         }
 
         private DisplayControlsItem MoveDownButton()
         {
-            return MoveButton(180, "Down", 29, "S", BotDirection.Down);
+            return MoveButton(180, "Down", RewiredAction.Down, "S", BotDirection.Down);
         }
 
         private DisplayControlsItem MoveLeftButton()
         {
-            return MoveButton(90, "Left", 27, "A", BotDirection.Left);
+            return MoveButton(90, "Left", RewiredAction.Left, "A", BotDirection.Left);
         }
 
         private DisplayControlsItem MoveUpButton()
         {
-            return MoveButton(0, "Up", 30, "W", BotDirection.Up, true);
+            return MoveButton(0, "Up", RewiredAction.Up, "W", BotDirection.Up, true);
         }
 
         private DisplayControlsItem WaitButton()
@@ -261,7 +261,7 @@ namespace GameCore.Models.ControlsUI
             temp.Visuals.Icon = "button_action_wait";
             temp.Visuals.TooltipTitle = TooltipTitle("Wait", "Q", ""); 
             temp.Visuals.TooltipText = TooltipDesc("WaitDesc");
-            temp.RewiredActionId = 11;
+            temp.RewiredActionId = RewiredAction.Wait;
             temp.PrimaryKey = "Q";
             temp.ControllerImageName = "controller_face_buttons_filled";
             temp.ControllerImageAngle = 180;
@@ -308,7 +308,7 @@ namespace GameCore.Models.ControlsUI
             temp.Visuals.Icon = "return_to_start";
             temp.Visuals.TooltipTitle = TooltipTitle("ReturnToStart", "E", "");
             temp.Visuals.TooltipText = TooltipDesc("ReturnToStartDesc");
-            temp.RewiredActionId = 20;
+            temp.RewiredActionId = RewiredAction.AutoFinish;
             temp.PrimaryKey = "E";
             temp.ControllerImageName = "controller_face_buttons_filled";
             temp.ControllerImageAngle = -90;
@@ -370,7 +370,7 @@ namespace GameCore.Models.ControlsUI
             temp.AlternateVisuals.TooltipText = TooltipDesc("FasterDesc");
             temp.AlternateVisuals.IconScale = PlayIconScale;
             
-            temp.RewiredActionId = 9;
+            temp.RewiredActionId = RewiredAction.StepRight;
             temp.PrimaryKey = "V";
             temp.ControllerText = ControllerStick(false, BotDirection.Right);
             temp.InitiallyClickable = false;
@@ -393,7 +393,7 @@ namespace GameCore.Models.ControlsUI
             temp.AlternateVisuals.TooltipText = TooltipDesc("PauseDesc");
             temp.AlternateVisuals.IconScale = PlayIconScale;
             
-            temp.RewiredActionId = 6;
+            temp.RewiredActionId = RewiredAction.Playback;
             temp.PrimaryKey = "C";
             temp.SecondaryKey = "Space";
             temp.ControllerImageName = "icon_xboxone_menu";
@@ -434,7 +434,7 @@ namespace GameCore.Models.ControlsUI
             temp.AlternateVisuals.TooltipText = TooltipDesc("SlowerDesc");
             temp.AlternateVisuals.IconScale = PlayIconScale;
             
-            temp.RewiredActionId = 8;
+            temp.RewiredActionId = RewiredAction.StepLeft;
             temp.PrimaryKey = "Z";
             temp.ControllerText = ControllerStick(false, BotDirection.Left);
             temp.InitiallyClickable = false;
