@@ -144,7 +144,7 @@ namespace GameCore.Models.ControlsUI
         private DisplayControlsItem BackToMenuButton()
         {
             // Clickable only in LayoutFree and starts out not clickable.
-            var temp = new DisplayControlsItem(ItemView(SettingsUndoRow))
+            return new DisplayControlsItem(ItemView(SettingsUndoRow))
                 {
                     Visuals = {
                         Icon = "icon_back_to_menu",
@@ -157,7 +157,6 @@ namespace GameCore.Models.ControlsUI
                     ControllerImageName = "icon_xboxone_view",
                 }
                 .WithClickableStates(GameStateEnum.LayoutFree);
-            return temp;
         }
 
         private DisplayControlsItem UndoButton(bool undo)
