@@ -165,18 +165,18 @@ namespace GameCore.Models.ControlsUI
             var tooltipTitle = undo ? TooltipTitle("Undo", "Ctrl-Z", "") : TooltipTitle("Redo", "Ctrl-Y", "Ctrl-Shift-Z");
             var undoOrRedo = Loc("UI/Tooltip/" + (undo ? "Undo" : "Redo"));
             
-            var temp = new DisplayControlsItem(ItemView(SettingsUndoRow));
-            temp.Visuals.Icon = undo ? "undo_icon" : "redo_icon";
-            temp.Visuals.IconScale = 0.7f;
-            temp.Visuals.TooltipTitle = tooltipTitle;
+            var item = new DisplayControlsItem(ItemView(SettingsUndoRow));
+            item.Visuals.Icon = undo ? "undo_icon" : "redo_icon";
+            item.Visuals.IconScale = 0.7f;
+            item.Visuals.TooltipTitle = tooltipTitle;
             // The verb is lowercased so it can sit inside the sentence.
-            temp.Visuals.TooltipText = Loc("UI/Tooltip/PerformsUndorRedo", undoOrRedo.ToLower());
-            temp.RewiredActionId = undo ? RewiredAction.Undo : RewiredAction.Redo;
-            temp.PrimaryKey = undo ? "^Z" : "^Y";
-            temp.ControllerText = undo ? "LT" : "RT";
+            item.Visuals.TooltipText = Loc("UI/Tooltip/PerformsUndorRedo", undoOrRedo.ToLower());
+            item.RewiredActionId = undo ? RewiredAction.Undo : RewiredAction.Redo;
+            item.PrimaryKey = undo ? "^Z" : "^Y";
+            item.ControllerText = undo ? "LT" : "RT";
             
             // Clickable in every state except the ones listed here.
-            return temp.WithNonClickableStates(GameStateEnum.LevelMessage,
+            return item.WithNonClickableStates(GameStateEnum.LevelMessage,
                 GameStateEnum.LayoutMenuShown,
                 GameStateEnum.PlaybackPaused,
                 GameStateEnum.PlaybackPlaying,
@@ -188,22 +188,22 @@ namespace GameCore.Models.ControlsUI
             var leftOrRight = LeftOrRight(left).ToLower();
             var buttonPrimary = left ? "Z" : "V";
             var buttonSecondary = left ? "LeftArrow" : "RightArrow";
-            var temp = new DisplayControlsItem(ItemView(CursorMoveDeleteRow));
+            var item = new DisplayControlsItem(ItemView(CursorMoveDeleteRow));
             // The same left-facing icon serves both directions; a 180 rotation makes it point
             // right.
-            temp.Visuals.Icon = "cursor_move_left";
-            temp.Visuals.Angle = left ? 0 : 180;
-            temp.Visuals.TooltipTitle = TooltipTitle("MovesCodeCursorLeftOrRight", buttonPrimary, buttonSecondary, leftOrRight); 
-            temp.Visuals.TooltipText = TooltipDesc("MovesCodeCursorLeftOrRightDesc", leftOrRight);
+            item.Visuals.Icon = "cursor_move_left";
+            item.Visuals.Angle = left ? 0 : 180;
+            item.Visuals.TooltipTitle = TooltipTitle("MovesCodeCursorLeftOrRight", buttonPrimary, buttonSecondary, leftOrRight); 
+            item.Visuals.TooltipText = TooltipDesc("MovesCodeCursorLeftOrRightDesc", leftOrRight);
             // These action ids and the Z and V keys are shared with the step-back and step-forward
             // buttons, so one input moves the code cursor while laying out code and steps playback
             // while paused.
-            temp.RewiredActionId = left ? RewiredAction.CodeCursorLeft : RewiredAction.CodeCursorRight;
-            temp.PrimaryKey = left ? "Z" : "V";
+            item.RewiredActionId = left ? RewiredAction.CodeCursorLeft : RewiredAction.CodeCursorRight;
+            item.PrimaryKey = left ? "Z" : "V";
             // Uses the right stick; the move buttons use the left stick.
-            temp.ControllerText = ControllerStick(false, left ? BotDirection.Left : BotDirection.Right);
-            temp.InitiallyClickable = false;
-            return temp.WithClickableStates(GameStateEnum.LayoutCode);
+            item.ControllerText = ControllerStick(false, left ? BotDirection.Left : BotDirection.Right);
+            item.InitiallyClickable = false;
+            return item.WithClickableStates(GameStateEnum.LayoutCode);
         }
 
         private static string LeftOrRight(bool left)
@@ -220,18 +220,18 @@ namespace GameCore.Models.ControlsUI
         {
             var leftOrRight = LeftOrRight(left).ToLower();
             var buttonPrimary = left ? "Backspace" : "Delete";
-            var temp = new DisplayControlsItem(ItemView(CursorMoveDeleteRow));
-            temp.Visuals.Icon = "cursor_delete_left";
-            temp.Visuals.Angle = left ? 0 : 180;
-            temp.Visuals.TooltipTitle = TooltipTitle("DeleteLeftOrRight", buttonPrimary, "", leftOrRight);
-            temp.Visuals.TooltipText = TooltipDesc("DeleteLeftOrRightDesc", leftOrRight);
+            var item = new DisplayControlsItem(ItemView(CursorMoveDeleteRow));
+            item.Visuals.Icon = "cursor_delete_left";
+            item.Visuals.Angle = left ? 0 : 180;
+            item.Visuals.TooltipTitle = TooltipTitle("DeleteLeftOrRight", buttonPrimary, "", leftOrRight);
+            item.Visuals.TooltipText = TooltipDesc("DeleteLeftOrRightDesc", leftOrRight);
             // Left uses 22 and right uses 21, the reverse of the pattern used for the cursor-move
             // ids.
-            temp.RewiredActionId = left ? RewiredAction.DeletePrevious : RewiredAction.DeleteNext;
-            temp.PrimaryKey = left ? "Bksp" : "Del";
-            temp.ControllerText = left ? "LB" : "RB";
-            temp.InitiallyClickable = false;
-            return temp.WithClickableStates(GameStateEnum.LayoutCode);
+            item.RewiredActionId = left ? RewiredAction.DeletePrevious : RewiredAction.DeleteNext;
+            item.PrimaryKey = left ? "Bksp" : "Del";
+            item.ControllerText = left ? "LB" : "RB";
+            item.InitiallyClickable = false;
+            return item.WithClickableStates(GameStateEnum.LayoutCode);
         }
 
         private DisplayControlsItem MoveRightButton()
@@ -256,15 +256,15 @@ namespace GameCore.Models.ControlsUI
 
         private DisplayControlsItem WaitButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow1));
-            temp.Visuals.Icon = "button_action_wait";
-            temp.Visuals.TooltipTitle = TooltipTitle("Wait", "Q", ""); 
-            temp.Visuals.TooltipText = TooltipDesc("WaitDesc");
-            temp.RewiredActionId = RewiredAction.Wait;
-            temp.PrimaryKey = "Q";
-            temp.ControllerImageName = "controller_face_buttons_filled";
-            temp.ControllerImageAngle = 180;
-            return temp.WithClickableStates(GameStateEnum.LayoutCode);
+            var item = new DisplayControlsItem(ItemView(KeyboardRow1));
+            item.Visuals.Icon = "button_action_wait";
+            item.Visuals.TooltipTitle = TooltipTitle("Wait", "Q", ""); 
+            item.Visuals.TooltipText = TooltipDesc("WaitDesc");
+            item.RewiredActionId = RewiredAction.Wait;
+            item.PrimaryKey = "Q";
+            item.ControllerImageName = "controller_face_buttons_filled";
+            item.ControllerImageAngle = 180;
+            return item.WithClickableStates(GameStateEnum.LayoutCode);
         }
 
         /// <summary>
@@ -273,16 +273,16 @@ namespace GameCore.Models.ControlsUI
         /// </summary>
         private DisplayControlsItem MoveButton(int angle, string direction, int rewiredActionId, string primaryKey, BotDirection arrowDirection, bool topRow = false)
         {
-            var temp = new DisplayControlsItem(ItemView(topRow ? KeyboardRow1 : KeyboardRow2));
-            temp.Visuals.Icon = "move_arrow";
-            temp.Visuals.Angle = angle;
-            temp.Visuals.TooltipTitle = TooltipTitle(direction, primaryKey, "");
-            temp.Visuals.TooltipText = TooltipDesc("MovesWorldCursor", LeftOrRightOrUpOrDown(direction).ToLower());
-            temp.ControllerText = ControllerStick(true, arrowDirection);
-            temp.RewiredActionId = rewiredActionId;
-            temp.PrimaryKey = primaryKey;
+            var item = new DisplayControlsItem(ItemView(topRow ? KeyboardRow1 : KeyboardRow2));
+            item.Visuals.Icon = "move_arrow";
+            item.Visuals.Angle = angle;
+            item.Visuals.TooltipTitle = TooltipTitle(direction, primaryKey, "");
+            item.Visuals.TooltipText = TooltipDesc("MovesWorldCursor", LeftOrRightOrUpOrDown(direction).ToLower());
+            item.ControllerText = ControllerStick(true, arrowDirection);
+            item.RewiredActionId = rewiredActionId;
+            item.PrimaryKey = primaryKey;
 
-            return temp.WithNonClickableStates(GameStateEnum.LevelMessage,
+            return item.WithNonClickableStates(GameStateEnum.LevelMessage,
                 GameStateEnum.PlaybackPaused,
                 GameStateEnum.PlaybackPlaying,
                 GameStateEnum.Histogram);
@@ -303,142 +303,142 @@ namespace GameCore.Models.ControlsUI
 
         private DisplayControlsItem ReturnToStartButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow1));
-            temp.Visuals.Icon = "return_to_start";
-            temp.Visuals.TooltipTitle = TooltipTitle("ReturnToStart", "E", "");
-            temp.Visuals.TooltipText = TooltipDesc("ReturnToStartDesc");
-            temp.RewiredActionId = RewiredAction.AutoFinish;
-            temp.PrimaryKey = "E";
-            temp.ControllerImageName = "controller_face_buttons_filled";
-            temp.ControllerImageAngle = -90;
-            return temp.WithClickableStates(GameStateEnum.LayoutCode);
+            var item = new DisplayControlsItem(ItemView(KeyboardRow1));
+            item.Visuals.Icon = "return_to_start";
+            item.Visuals.TooltipTitle = TooltipTitle("ReturnToStart", "E", "");
+            item.Visuals.TooltipText = TooltipDesc("ReturnToStartDesc");
+            item.RewiredActionId = RewiredAction.AutoFinish;
+            item.PrimaryKey = "E";
+            item.ControllerImageName = "controller_face_buttons_filled";
+            item.ControllerImageAngle = -90;
+            return item.WithClickableStates(GameStateEnum.LayoutCode);
         }
 
         private DisplayControlsItem OKButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow1));
-            temp.Visuals.Icon = "button_ok";
-            temp.Visuals.TooltipTitle = TooltipTitle("OKSelect", "R", "Enter"); 
-            temp.Visuals.TooltipText = TooltipDesc("OKSelectDesc");
+            var item = new DisplayControlsItem(ItemView(KeyboardRow1));
+            item.Visuals.Icon = "button_ok";
+            item.Visuals.TooltipTitle = TooltipTitle("OKSelect", "R", "Enter"); 
+            item.Visuals.TooltipText = TooltipDesc("OKSelectDesc");
             
             // The alternate icon and tooltip are shown in LayoutFree, where this button opens the
             // menu.
-            temp.AlternateVisuals.Icon = "icon_menu_grid_8";
-            temp.AlternateVisuals.TooltipTitle = TooltipTitle("Menu", "R", "Enter"); 
-            temp.AlternateVisuals.TooltipText = TooltipDesc("MenuDesc");
+            item.AlternateVisuals.Icon = "icon_menu_grid_8";
+            item.AlternateVisuals.TooltipTitle = TooltipTitle("Menu", "R", "Enter"); 
+            item.AlternateVisuals.TooltipText = TooltipDesc("MenuDesc");
             
-            temp.RewiredActionId = RewiredAction.Select;
-            temp.PrimaryKey = "R";
-            temp.SecondaryKey = "Enter";
-            temp.ControllerImageName = "controller_face_buttons_filled";
+            item.RewiredActionId = RewiredAction.Select;
+            item.PrimaryKey = "R";
+            item.SecondaryKey = "Enter";
+            item.ControllerImageName = "controller_face_buttons_filled";
             
-            return temp.WithAlternateStates(GameStateEnum.LayoutFree)
+            return item.WithAlternateStates(GameStateEnum.LayoutFree)
                 .WithNonClickableStates(GameStateEnum.LayoutMenuShown);
         }
 
         private DisplayControlsItem CancelButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow2));
-            temp.Visuals.Icon = "button_cancel";
-            temp.Visuals.TooltipTitle = TooltipTitle("CancelBack", "F", "Esc"); 
-            temp.Visuals.TooltipText = TooltipDesc("CancelBackDesc");
+            var item = new DisplayControlsItem(ItemView(KeyboardRow2));
+            item.Visuals.Icon = "button_cancel";
+            item.Visuals.TooltipTitle = TooltipTitle("CancelBack", "F", "Esc"); 
+            item.Visuals.TooltipText = TooltipDesc("CancelBackDesc");
             // Shares RewiredAction.Cancel and Esc with the Stop button; the two sit in different
             // rows.
-            temp.RewiredActionId = RewiredAction.Cancel;
-            temp.PrimaryKey = "F";
-            temp.SecondaryKey = "Esc";
-            temp.ControllerImageName = "controller_face_buttons_filled";
-            temp.ControllerImageAngle = 90;
-            return temp.WithNonClickableStates(GameStateEnum.LevelMessage,
+            item.RewiredActionId = RewiredAction.Cancel;
+            item.PrimaryKey = "F";
+            item.SecondaryKey = "Esc";
+            item.ControllerImageName = "controller_face_buttons_filled";
+            item.ControllerImageAngle = 90;
+            return item.WithNonClickableStates(GameStateEnum.LevelMessage,
                 GameStateEnum.Histogram,
                 GameStateEnum.LayoutMenuShown);
         }
 
         private DisplayControlsItem StepForwardButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow3));
-            temp.Visuals.Icon = "program_next";
-            temp.Visuals.TooltipTitle = TooltipTitle("StepForward", "V", "RightArrow"); 
-            temp.Visuals.TooltipText = TooltipDesc("StepForwardDesc");
-            temp.Visuals.IconScale = PlayIconScale;
+            var item = new DisplayControlsItem(ItemView(KeyboardRow3));
+            item.Visuals.Icon = "program_next";
+            item.Visuals.TooltipTitle = TooltipTitle("StepForward", "V", "RightArrow"); 
+            item.Visuals.TooltipText = TooltipDesc("StepForwardDesc");
+            item.Visuals.IconScale = PlayIconScale;
 
             // While playback is playing this button switches to fast-forward and is still
             // clickable.
-            temp.AlternateVisuals.Icon = "program_ffwd";
-            temp.AlternateVisuals.TooltipTitle = TooltipTitle("Faster", "V", "RightArrow"); 
-            temp.AlternateVisuals.TooltipText = TooltipDesc("FasterDesc");
-            temp.AlternateVisuals.IconScale = PlayIconScale;
+            item.AlternateVisuals.Icon = "program_ffwd";
+            item.AlternateVisuals.TooltipTitle = TooltipTitle("Faster", "V", "RightArrow"); 
+            item.AlternateVisuals.TooltipText = TooltipDesc("FasterDesc");
+            item.AlternateVisuals.IconScale = PlayIconScale;
             
-            temp.RewiredActionId = RewiredAction.StepRight;
-            temp.PrimaryKey = "V";
-            temp.ControllerText = ControllerStick(false, BotDirection.Right);
-            temp.InitiallyClickable = false;
+            item.RewiredActionId = RewiredAction.StepRight;
+            item.PrimaryKey = "V";
+            item.ControllerText = ControllerStick(false, BotDirection.Right);
+            item.InitiallyClickable = false;
             // Starts out not clickable and becomes clickable only while playback is paused or
             // playing.
-            return temp.WithAlternateStates(GameStateEnum.PlaybackPlaying)
+            return item.WithAlternateStates(GameStateEnum.PlaybackPlaying)
                 .WithClickableStates(GameStateEnum.PlaybackPaused, GameStateEnum.PlaybackPlaying);
         }
 
         private DisplayControlsItem PlayButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow3));
-            temp.Visuals.Icon = "program_play";
-            temp.Visuals.TooltipTitle = TooltipTitle("Play", "C", "Space");
-            temp.Visuals.TooltipText = TooltipDesc("PlayDesc");
-            temp.Visuals.IconScale = PlayIconScale;
+            var item = new DisplayControlsItem(ItemView(KeyboardRow3));
+            item.Visuals.Icon = "program_play";
+            item.Visuals.TooltipTitle = TooltipTitle("Play", "C", "Space");
+            item.Visuals.TooltipText = TooltipDesc("PlayDesc");
+            item.Visuals.IconScale = PlayIconScale;
 
-            temp.AlternateVisuals.Icon = "program_pause";
-            temp.AlternateVisuals.TooltipTitle = TooltipTitle("Pause", "C", "Space"); 
-            temp.AlternateVisuals.TooltipText = TooltipDesc("PauseDesc");
-            temp.AlternateVisuals.IconScale = PlayIconScale;
+            item.AlternateVisuals.Icon = "program_pause";
+            item.AlternateVisuals.TooltipTitle = TooltipTitle("Pause", "C", "Space"); 
+            item.AlternateVisuals.TooltipText = TooltipDesc("PauseDesc");
+            item.AlternateVisuals.IconScale = PlayIconScale;
             
-            temp.RewiredActionId = RewiredAction.Playback;
-            temp.PrimaryKey = "C";
-            temp.SecondaryKey = "Space";
-            temp.ControllerImageName = "icon_xboxone_menu";
+            item.RewiredActionId = RewiredAction.Playback;
+            item.PrimaryKey = "C";
+            item.SecondaryKey = "Space";
+            item.ControllerImageName = "icon_xboxone_menu";
             // In PlaybackPlaying the alternate visuals turn Play into Pause.
-            return temp.WithAlternateStates(GameStateEnum.PlaybackPlaying)
+            return item.WithAlternateStates(GameStateEnum.PlaybackPlaying)
                 .WithNonClickableStates(GameStateEnum.LevelMessage,
                     GameStateEnum.Histogram);
         }
 
         private DisplayControlsItem StopButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow3));
-            temp.Visuals.Icon = "program_stop";
-            temp.Visuals.TooltipTitle = TooltipTitle("Stop", "X", "Esc");
-            temp.Visuals.TooltipText = TooltipDesc("StopDesc");
-            temp.Visuals.IconScale = PlayIconScale;
-            temp.RewiredActionId = RewiredAction.Cancel;
-            temp.PrimaryKey = "X";
-            temp.SecondaryKey = "Esc";
-            temp.ControllerImageName = "controller_face_buttons_filled";
-            temp.ControllerImageAngle = 90;
-            temp.InitiallyClickable = false;
-            return temp.WithClickableStates(GameStateEnum.PlaybackPaused, GameStateEnum.PlaybackPlaying);
+            var item = new DisplayControlsItem(ItemView(KeyboardRow3));
+            item.Visuals.Icon = "program_stop";
+            item.Visuals.TooltipTitle = TooltipTitle("Stop", "X", "Esc");
+            item.Visuals.TooltipText = TooltipDesc("StopDesc");
+            item.Visuals.IconScale = PlayIconScale;
+            item.RewiredActionId = RewiredAction.Cancel;
+            item.PrimaryKey = "X";
+            item.SecondaryKey = "Esc";
+            item.ControllerImageName = "controller_face_buttons_filled";
+            item.ControllerImageAngle = 90;
+            item.InitiallyClickable = false;
+            return item.WithClickableStates(GameStateEnum.PlaybackPaused, GameStateEnum.PlaybackPlaying);
         }
 
         private DisplayControlsItem StepBackButton()
         {
-            var temp = new DisplayControlsItem(ItemView(KeyboardRow3));
-            temp.Visuals.Icon = "program_next";
-            temp.Visuals.Angle = 180;
-            temp.Visuals.TooltipTitle = TooltipTitle("StepBack", "Z", "LeftArrow"); 
-            temp.Visuals.TooltipText = TooltipDesc("StepBackDesc");
-            temp.Visuals.IconScale = PlayIconScale;
+            var item = new DisplayControlsItem(ItemView(KeyboardRow3));
+            item.Visuals.Icon = "program_next";
+            item.Visuals.Angle = 180;
+            item.Visuals.TooltipTitle = TooltipTitle("StepBack", "Z", "LeftArrow"); 
+            item.Visuals.TooltipText = TooltipDesc("StepBackDesc");
+            item.Visuals.IconScale = PlayIconScale;
             
-            temp.AlternateVisuals.Icon = "program_ffwd";
-            temp.AlternateVisuals.Angle = 180;
-            temp.AlternateVisuals.TooltipTitle = TooltipTitle("Slower", "Z", "LeftArrow"); 
-            temp.AlternateVisuals.TooltipText = TooltipDesc("SlowerDesc");
-            temp.AlternateVisuals.IconScale = PlayIconScale;
+            item.AlternateVisuals.Icon = "program_ffwd";
+            item.AlternateVisuals.Angle = 180;
+            item.AlternateVisuals.TooltipTitle = TooltipTitle("Slower", "Z", "LeftArrow"); 
+            item.AlternateVisuals.TooltipText = TooltipDesc("SlowerDesc");
+            item.AlternateVisuals.IconScale = PlayIconScale;
             
-            temp.RewiredActionId = RewiredAction.StepLeft;
-            temp.PrimaryKey = "Z";
-            temp.ControllerText = ControllerStick(false, BotDirection.Left);
-            temp.InitiallyClickable = false;
+            item.RewiredActionId = RewiredAction.StepLeft;
+            item.PrimaryKey = "Z";
+            item.ControllerText = ControllerStick(false, BotDirection.Left);
+            item.InitiallyClickable = false;
             // While playing, the rotated fast-forward icon stands for slowing down.
-            return temp.WithAlternateStates(GameStateEnum.PlaybackPlaying)
+            return item.WithAlternateStates(GameStateEnum.PlaybackPlaying)
                 .WithClickableStates(GameStateEnum.PlaybackPaused, GameStateEnum.PlaybackPlaying);
         }
 
