@@ -297,8 +297,8 @@ namespace GameCore.Models.ControlsUI
         {
             string lr = left ? "L" : "R";
             
-            int dirInt = (int)direction + 6;
-            return $"<cspace=-0.1em><space=.3em>{lr}<sprite={dirInt}></cspace>";
+            int spriteIndex = (int)direction + 6;
+            return $"<cspace=-0.1em><space=.3em>{lr}<sprite={spriteIndex}></cspace>";
         }
 
         private DisplayControlsItem ReturnToStartButton()
